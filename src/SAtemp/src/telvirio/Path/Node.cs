@@ -1,0 +1,9 @@
+namespace Telvirio.Path
+{
+    public enum NodeState
+    {
+        Untested,
+        Open,
+        Closed
+    }
+}
