@@ -19,11 +19,11 @@ namespace JalsaTor
            
             TouchPanel.EnabledGestures =
                     GestureType.Tap
-                    | GestureType.DoubleTap
-                    | GestureType.HorizontalDrag
-                    | GestureType.VerticalDrag
+                    | GestureType.Hold
+                    | GestureType.FreeDrag
+                    | GestureType.DragComplete
                     | GestureType.Pinch
-                    | GestureType.Flick;
+                    | GestureType.PinchComplete;
 
             initSPriteSize();
             if (App.Game1.rated == 1 || App.Game1.rated == 3)

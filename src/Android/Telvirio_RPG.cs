@@ -3,25 +3,16 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Input.Touch;
-using Android.Content.Res;
 
 using Android.OS;
 
-using Java.Nio.Channels;
-using Java.IO;
 using Java.Lang;
 using System.Timers;
 using System.Net.Sockets;
 using Microsoft.Xna.Framework.Audio;
-using Java.Net;
 using System.Security.Cryptography.X509Certificates;
-using Java.Util;
 using Java.Security;
-using WogMap;
-using Android.Webkit;
-using Android.Media;
 
 namespace JalsaTor
 {
@@ -713,8 +704,8 @@ namespace JalsaTor
             }
 
 
-            int helprw = (int)(icon_help.Width * TelvirioGameOutput.displaySizeCoef * coef7);
-            int helprh = (int)(icon_help.Width * TelvirioGameOutput.displaySizeCoef * coef7);
+            int helprw = (int)(icon_help.Width * displaySizeCoef * coef7);
+            int helprh = (int)(icon_help.Width * displaySizeCoef * coef7);
             int helpry = 60;
 
             int helprx = (screenwidth - helprw) / 2;

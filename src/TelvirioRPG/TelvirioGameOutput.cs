@@ -2,30 +2,22 @@ using System;
 using System.Collections.Generic;
 using Android.App;
 using Android.Content;
-using Android.Content.PM;
-using Android.Graphics;
-using Android.Media;
 using Android.OS;
  
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Media;
-using Java.IO;
 using Android.Widget;
 using Telvirio;
 using System.Timers;
 using JalsaTor;
 using System.Threading;
-using Microsoft.Xna.Framework.Storage;
 using Android.Views;
 using PointD = JalsaTor.TelvirioGameOutput.PPoint;
-using Android.Gms.Ads;
-using Ground = Telvirio.Ground;
 
 namespace  JalsaTor
 {
@@ -564,7 +556,7 @@ namespace  JalsaTor
 
 
 		private bool draggintalk;
-		public TPicture dragitem = null;
+		public TPicture dragitem;
 		TouchCoordinates dragstartplace;
 		Vector2 dragcurrentpos;
 		Vector2 talkdraglastpos;
@@ -616,7 +608,7 @@ namespace  JalsaTor
 		private Dictionary<String, SoundEffect> sounds = new Dictionary<string, SoundEffect>();
 		long lastmovetime=0;
 		long lastattacktime=0;
-		public InfoState _isshowingstatuspage = InfoState.STANDARD;
+		public InfoState _isshowingstatuspage = InfoState.HELP;
 		private Java.Lang.String isshowingstatuspagelock = new Java.Lang.String();
 		bool switchingitemmode = false;
 		long lastmodeswitch = 0;
@@ -665,6 +657,7 @@ namespace  JalsaTor
 			graphics.PreferredBackBufferWidth=800;
 			graphics.PreferredBackBufferHeight=480;
 			graphics.SupportedOrientations = DisplayOrientation.Portrait;
+			Services.AddService(typeof(View), new View(App._App));
 			setSystemUiVisilityMode();
 			beforegamestartanimation = new System.Timers.Timer(30);
 

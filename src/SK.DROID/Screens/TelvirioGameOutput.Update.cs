@@ -251,6 +251,21 @@ namespace JalsaTor
                             App.Game1.closeClient();
                         }
                     }
+                    else if (App.Game1.getGameState() == GamePage.GAMESTATE_LISTINGPLAYERSOK_SELECTPLAYER)
+                    {
+                        if (gestureSample.GestureType == GestureType.Tap && clicky > 180)
+                        {
+                            int index = (int)(clicky - 180) / selectplayertextheight;
+                            lock (App.Game1.players)
+                            {
+                                if (index < App.Game1.players.Count)
+                                {
+                                    App.Send("pl0" + GamePage.enstr(App.Game1.players[index]));
+                                    App.Game1.setGameState(GamePage.GAMESTATE_LOGGININASPLAYER);
+                                }
+                            }
+                        }
+                    }
                     else if (App.Game1.getGameState() == GamePage.GAMESTATE_CREATEPLAYERCHOOSECHARACTER)
                     {
                         if (gestureSample.GestureType == GestureType.Tap && clicky > characterselectpos)
@@ -296,6 +311,11 @@ namespace JalsaTor
                                 {
                                     lock (App.productlock)
                                     {
+                                        if (PlayServices.Billing.Purchase("remove_ads"))
+                                        {
+                                            App.Game1.setaddsremoved4ever(true);
+                                            App.Game1.saveAccount();
+                                        }
                                     }
                                 }
                             }

@@ -10,14 +10,10 @@ using Android.OS;
 using Android.App;
 using Android.Content;
 using Android.Runtime;
-using Android.Util;
 using Android.Views;
 using Android.Widget;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using Android.Content.Res;
-using JalsaTor.game.items;
-using JalsaTor.game.labelmachine;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
@@ -809,7 +805,7 @@ namespace JalsaTor
 		public TPictureData PictureData = new TPictureData ();
 
 		private Random _random=new Random();
-		private bool showhelp=true;
+		public bool showhelp=true;
 		public bool manualseikkaserver=false;
 		public float musicVolume = 0.375f;//lower music by setting this value lower
 		public bool tutorialdone=true;

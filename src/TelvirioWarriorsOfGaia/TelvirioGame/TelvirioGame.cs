@@ -10,20 +10,10 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
-using Android.Util;
-using Android.Opengl;
-using Android.Media;
-using App = Telvirio.App;
 using Telvirio;
-using Android.Gms.Ads;
-using Android.Gms.Common;
 using Java.Lang;
 using HockeyApp;
-using HockeyApp.Extensions;
-using HockeyApp.Android;
-using HockeyApp.Android.Utils;
 using static Microsoft.Xna.Framework.Graphics.SpriteEffects;
-using Java.Nio.Channels;
 
 namespace JalsaTor
 {

@@ -17,7 +17,7 @@ namespace JalsaTor {
 			if (getIsShowingtatusPage () != InfoState.NONE && player != null && player.exists) {
 
 				if (getIsShowingtatusPage () == InfoState.HELP) {
-
+					spriteBatch.Draw (help, new Rectangle (0, talkformtop - 120, screenwidth, screenheight), Color.White);
 				} else if (getIsShowingtatusPage () == InfoState.STATUS) {
 
 					spriteBatch.Draw (emptyscroll, new Rectangle (0, talkformtop - 120,
@@ -124,7 +124,7 @@ namespace JalsaTor {
 					for (int y = mainarea.minseeny; y <= mainarea.maxseeny; y++)
 						for (int x = mainarea.minseenx; x <= mainarea.maxseenx; x++) {
 							try {
-								if (mainarea.groundXYSeen [x + y * x] == 1) {
+								if (mainarea.groundXYSeen [x + y * mainarea.getWidth ()] == 1) {
 								List<TPicture> tlist = (List<TPicture>)mainarea.getDP (x, y);
 									if (tlist != null) {
 										lock (tlist) {

@@ -52,6 +52,7 @@ namespace JalsaTor
             try
             {
                 clientSocket = new Socket(AddressFamily.InterNetworkV6, SocketType.Stream, ProtocolType.Tcp);
+                clientSocket.DualMode = true;
                 IPEndPoint ep = new IPEndPoint(Dns.GetHostEntry(hostName).AddressList[0], portNumber);
                 state = States.CONNECTING;
                 try
