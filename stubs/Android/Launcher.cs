@@ -1,8 +1,8 @@
 // Stand-in for what Android does for the app on a phone: it finds the main activity
 // ([Activity(MainLauncher = true)]) and calls OnCreate, whose game then runs (MonoGame
 // DesktopGL's Run keeps going until the game ends). When the activity sets the game's
-// view as its content, the game gets the phone's whole screen (a full-screen window
-// without a mode switch: 720x1280 portrait under `Xvfb -screen 0 720x1280x24`), the
+// view as its content, the game gets the phone's whole screen (a 720x1280 portrait
+// window, the whole screen under `Xvfb -screen 0 720x1280x24`), the
 // Escape key becomes the back button and the mouse becomes the touchscreen (a turn of
 // the mouse wheel is a two-finger pinch around the pointer).
 using System;
@@ -36,8 +36,9 @@ namespace Android.App
 		{
 			Game game = (Game)typeof(Game).GetProperty("Instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 			GraphicsDeviceManager graphics = (GraphicsDeviceManager)game.Services.GetService(typeof(IGraphicsDeviceManager));
-			graphics.IsFullScreen = true;
-			graphics.HardwareModeSwitch = false;
+			graphics.IsFullScreen = false;
+			graphics.PreferredBackBufferWidth = 720;
+			graphics.PreferredBackBufferHeight = 1280;
 			game.Window.KeyDown += (sender, e) =>
 			{
 				if (e.Key == Keys.Escape)
