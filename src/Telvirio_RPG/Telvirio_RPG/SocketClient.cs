@@ -135,6 +135,7 @@ namespace JalsaTor
             {
                 StateObject so = (StateObject)asyncReceive.AsyncState;
                 int read = so.sSocket.EndReceive(asyncReceive);
+                if (read == 0) throw new Exception("connection closed by the server");
                 addReceivedText(System.Text.Encoding.GetEncoding("iso-8859-1").GetString(so.sBuffer, 0, read));
                 clientSocket.BeginReceive(so.sBuffer, 0, so.sBuffer.Length, 0, new AsyncCallback(receiveCallback), so);
             }
