@@ -21,7 +21,6 @@ namespace PlayServices
 
 		public void LoadAd()
 		{
-			Console.WriteLine("Ads: no ad served");
 		}
 	}
 
