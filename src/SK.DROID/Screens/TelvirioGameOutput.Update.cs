@@ -199,7 +199,7 @@ namespace JalsaTor
                         {
                             if (ig != null)
                             {
-                                if (DateTime.UtcNow.Ticks - ig.starttime > (long)1e8 * 4)
+                                if (DateTime.UtcNow.Ticks - ig.starttime > (long)1e6 * 4)
                                 {
                                     if (GamePage.gameGuide.GuestionShown())
                                     {
