@@ -195,7 +195,8 @@ namespace JalsaTor
 		/// </summary>
 		public void DelayedCalcRound(int x, int y, int distance)
 		{
-			if (visualXY == null || groundXYSeen == null)
+			// nothing is seen before the server has said where the screen is
+			if (visualXY == null || groundXYSeen == null || !topleftset)
 				return;
 			x = FixX(x);
 			y = FixY(y);

@@ -212,9 +212,13 @@ namespace JalsaTor
             int left = wixowidth + 10;
             int top = bottom - height - 10;
 
-            spriteBatch.Draw(wixomil, new Rectangle(0, bottom - wixoheight, wixowidth, wixoheight), Color.White * transparency);
-            guiderectangle = new Rectangle(left, top, GamePage.gameGuide.width, height);
-            spriteBatch.Draw(whitepixel_, guiderectangle, color * 0.85f * transparency);
+            guiderectangle = new Rectangle(0, 0, 0, 0);
+            if (item.texts.Length > 0)
+            {
+                spriteBatch.Draw(wixomil, new Rectangle(0, bottom - wixoheight, wixowidth, wixoheight), Color.White * transparency);
+                guiderectangle = new Rectangle(left, top, GamePage.gameGuide.width, height);
+                spriteBatch.Draw(whitepixel_, guiderectangle, color * 0.85f * transparency);
+            }
 
             int y = top + 10;
             for (int i = 0; i < item.texts.Length; i++)
