@@ -126,8 +126,8 @@ namespace Android.App
 						foreach (View v in layout.Children)
 							ask(v);
 					}
-					Console.WriteLine("+--- [" + (positive ?? "OK") + "]");
 					onpositive?.Invoke(this, EventArgs.Empty);
+					Console.WriteLine("+--- [" + (positive ?? "OK") + "]");
 				}
 			}
 

@@ -53,6 +53,9 @@ namespace Android.App
 		// two fingers around the pointer, spreads or closes them and lifts them, frame by frame
 		class Touchscreen : GameComponent
 		{
+			// SDL's own state of the mouse in the window, which follows a drag (MonoGame's Mouse reads the
+			// global state, which SDL on X11 updates at the buttons only)
+			static readonly Delegate mousestate = (Delegate)typeof(Game).Assembly.GetType("Sdl+Mouse").GetField("GetState").GetValue(null);
 			static readonly MethodInfo addevent = typeof(TouchPanel).GetMethod("AddEvent", BindingFlags.NonPublic | BindingFlags.Static,
 				null, new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2), typeof(bool) }, null);
 			bool down;
@@ -70,8 +73,9 @@ namespace Android.App
 			public override void Update(GameTime gameTime)
 			{
 				MouseState mouse = Mouse.GetState();
-				Vector2 position = new Vector2(mouse.X, mouse.Y);
-				bool pressed = mouse.LeftButton == ButtonState.Pressed;
+				object[] xy = { 0, 0 };
+				bool pressed = (Convert.ToInt32(mousestate.DynamicInvoke(xy)) & 1) != 0;
+				Vector2 position = new Vector2((int)xy[0], (int)xy[1]);
 				if (pressed && !down)
 					touch(0, TouchLocationState.Pressed, position, true);
 				else if (pressed && position != last)
