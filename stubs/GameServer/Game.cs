@@ -268,7 +268,7 @@ partial class Session
 			{ 7, me["str"].ToString() }, { 8, me["dex"].ToString() }, { 9, me["int"].ToString() }, { 10, me["con"].ToString() },
 			{ 11, me["cha"].ToString() }, { 12, me["mp"] + "/" + me["mpmax"] }, { 19, me["wis"].ToString() }, { 22, me.Name },
 			{ 23, char.ToUpper(me.Occ[0]) + me.Occ.Substring(1) }, { 24, me["money"].ToString() },
-			{ 27, "Day " + (1 + minutes / 1440) + ", " + (minutes / 60 % 24).ToString("D2") + ":00" },
+			{ 50, "Day " + (1 + minutes / 1440) + ", " + (minutes / 60 % 24).ToString("D2") + ":00" },
 			{ 29, Worn(it => it.Ac).ToString() }, { 30, level.ToString() }, { 31, rank + " " + me.Occ }, { 51, World.Surround },
 		};
 		foreach (var kv in st)
@@ -308,10 +308,13 @@ partial class Session
 		return id == Ch && chestOpen && x >= 0 && y >= 0 && x < World.ChestW && y < World.ChestH;
 	}
 
+	/// <summary>the first free slot from a slot on; the inventory fills its first column first, which the client's mini inventory shows</summary>
 	int FreeSlot(int[] slots, int from)
 	{
-		for (int i = from; i < slots.Length; i++)
-			if (slots[i] == 0) return i;
+		int width = from == World.InvW ? World.InvW : slots.Length;
+		for (int x = 0; x < width; x++)
+			for (int i = from + x; i < slots.Length; i += width)
+				if (slots[i] == 0) return i;
 		return -1;
 	}
 
@@ -784,10 +787,11 @@ partial class Session
 		if (a == "1") Say("I am " + World.Person.Name + ". I have farmed the fields of Talar for fifty years.");
 		else if (a == "2" && q == 0)
 		{
+			// the guide's note first: a quest note shown at once empties the guide's queue, the route's question with it
+			Guide("New quest: kill the " + rat.Name.ToLower() + ".", "Q");
 			Say("A " + rat.Name.ToLower() + " eats our grain in the southern field. Kill it and I will give you 30 coins. " +
 				Route(rat, "Kill the " + rat.Name.ToLower(), "The " + rat.Name.ToLower() + " lives in the southern field"));
 			me["quest"] = q = 1;
-			Guide("New quest: kill the " + rat.Name.ToLower() + ".", "Q");
 		}
 		else if (a == "2" && q == 1)
 			Say("The " + rat.Name.ToLower() + " still lives in the southern field. " +

@@ -244,7 +244,11 @@ partial class Session
 			foreach (var kv in o.V) p[kv.Key] = kv.Value;
 			p["hpmax"] = p["hp"]; p["mpmax"] = p["mp"];
 			p["x"] = World.StartX; p["y"] = World.StartY; p["food"] = 100; p["level"] = 1;
-			for (int i = 0; i < o.Items.Length && World.InvW + i < p.Inv.Length; i++) p.Inv[World.InvW + i] = o.Items[i];
+			foreach (int item in o.Items)
+			{
+				int slot = FreeSlot(p.Inv, World.InvW);
+				if (slot >= 0) p.Inv[slot] = item;
+			}
 			account.Players.Add(p);
 			account.Deaths = Math.Max(account.Deaths, deaths);
 			account.TotalExp = Math.Max(account.TotalExp, totalexp);
