@@ -47,13 +47,21 @@ namespace TelvirioTests
 			Until(() => State == GamePage.GAMESTATE_CREATEPLAYERCHOOSECHARACTER, 30);
 			Tap(360, 210 + occupation * 240 + 100);
 			Until(() => State == GamePage.GAMESTATE_LOGGININASPLAYEROKPLAYING && Me.exists && Output.mainarea != null && Output.mainarea.filename == "village" && Me.hp.Length > 0, 30);
-			Until(() => Output.getPicture(0).Width > 0 && !Output.scrolling);
+			Settled();
 			if (Output.getIsShowingtatusPage() != TelvirioGameOutput.InfoState.NONE)
 			{
 				Tap(360, 600);
 				Until(() => Output.getIsShowingtatusPage() == TelvirioGameOutput.InfoState.NONE);
 			}
 			GuideGone();
+		}
+
+		/// <summary>
+		/// The view has scrolled to where the server put the screen's top left
+		/// </summary>
+		public static void Settled()
+		{
+			Until(() => TelvirioGameOutput.leftscreenpos == Field<int>(Output, "mainarealeft") * TelvirioGameOutput.spritesize && TelvirioGameOutput.topscreenpos == Field<int>(Output, "mainareatop") * TelvirioGameOutput.spritesize);
 		}
 
 		public static void TapPlay()
@@ -95,7 +103,8 @@ namespace TelvirioTests
 		{
 			GuideGone();
 			TapTile(x, y);
-			Until(() => Where() == new Point(x, y) && !Output.scrolling, 20);
+			Until(() => Where() == new Point(x, y), 20);
+			Settled();
 		}
 
 		/// <summary>
@@ -159,8 +168,6 @@ namespace TelvirioTests
 					p.WaitForExit();
 					data = m.ToArray();
 				}
-				if (Environment.GetEnvironmentVariable("TELVIRIO_SHOT") != null)
-					File.WriteAllBytes(Environment.GetEnvironmentVariable("TELVIRIO_SHOT"), data);
 				start = word(0) + word(19) * 12;
 				stride = word(12);
 			}

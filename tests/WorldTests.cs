@@ -231,6 +231,30 @@ namespace TelvirioTests
 		}
 
 		[Fact]
+		public void AfterTheTutorialOkStartsANewGame()
+		{
+			NewPlayer(4);
+			WalkTo(20, 20);
+			WalkTo(22, 22);
+			TapIcon(3);
+			Until(() => Field<int>(Output, "selecteditem") == TelvirioGameOutput.SELECTED_ITEM_ATTACK);
+			Until(() =>
+			{
+				Point? rat = Find(110);
+				if (rat != null && Math.Abs(rat.Value.X - Where().X) <= 1 && Math.Abs(rat.Value.Y - Where().Y) <= 1)
+					TapTile(rat.Value.X, rat.Value.Y);
+				return State == GamePage.GAMESTATE_SEIKKASERVERDISCONNECT_PLAYERDIED;
+			}, 90);
+			Assert.True(Player.tutorialfinished);
+
+			Tap(Field<Rectangle>(Output, "died_ok"));
+			Until(() => State == GamePage.GAMESTATE_APPSTARTED && App.Game1.autostart, 20);
+			// the next touch anywhere plays on
+			Tap(100, 1000);
+			Until(() => State == GamePage.GAMESTATE_CREATEPLAYERCHOOSECHARACTER, 30);
+		}
+
+		[Fact]
 		public void ASilentServerShowsTheSlowIconAndALostOneGoesToTheTitle()
 		{
 			NewPlayer();

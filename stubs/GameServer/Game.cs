@@ -625,6 +625,8 @@ partial class Session
 		GainExp(m.Int("exp"));
 		Send("ed_" + P.I(m.Int("respawn", 30)) + P.S("The " + m.Name.ToLower() + " returns"));
 		Guide("You killed the " + m.Name.ToLower() + "!", "G");
+		// the tutorial's player has learnt to fight: the tutorial ends as a death does, with its own reason
+		if (me.Occ == "tutorial") { Die("Tutorial finished: the " + m.Name.ToLower() + " is dead"); return; }
 		if (me["quest"] == 1)
 		{
 			me["quest"] = 2;
