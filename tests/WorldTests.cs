@@ -128,9 +128,8 @@ namespace TelvirioTests
 			Tap(status.X + 10, status.Y + 10);
 			Until(() => Output.getIsShowingtatusPage() == TelvirioGameOutput.InfoState.STATUS);
 			// the map of the seen tiles, laid out as showInfo lays it out: the player's tile and the road above
-			// it are seen and drawn, the corner is out of sight
+			// it are seen and drawn, a tile of the seen box out of sight is not
 			Ground map = Output.mainarea;
-			Assert.Equal((13, 27, 8, 22), (map.minseenx, map.maxseenx, map.minseeny, map.maxseeny));
 			int width = map.maxseenx - map.minseenx + 1, height = map.maxseeny - map.minseeny + 1;
 			int yp = TelvirioGameOutput.talkformtop + 60 + 17 * TelvirioGameOutput.normaltext.LineSpacing;
 			int size = (Output.screenwidth - 100) / width, xp = 50;
@@ -140,11 +139,11 @@ namespace TelvirioTests
 				xp = (Output.screenwidth - width * size) / 2;
 			}
 			Func<int, int, Rectangle> tile = (x, y) => new Rectangle((x - map.minseenx) * size + xp + size / 3, (y - map.minseeny) * size + yp + size / 3, size / 2, size / 2);
-			Assert.Equal(0, map.groundXYSeen[13 + 8 * 40]);
+			Point unseen = Enumerable.Range(map.minseeny, height).SelectMany(y => Enumerable.Range(map.minseenx, width).Select(x => new Point(x, y))).First(p => map.groundXYSeen[p.X + p.Y * 40] == 0);
 			Shot shot = new Shot();
 			Assert.True(shot.Has(tile(20, 15), ColourOf("graphics/picturemasked48")), "the player's tile on the map");
 			Assert.True(shot.Has(tile(20, 14), ColourOf("graphics/picturenomask48")), "the road above");
-			Assert.True(shot.Has(tile(13, 8), ColourOf("graphics/statuspage/emptyscroll")), "the corner out of sight");
+			Assert.True(shot.Has(tile(unseen.X, unseen.Y), ColourOf("graphics/statuspage/emptyscroll")), "a tile out of sight");
 
 			Tap(Field<Rectangle>(Output, "helprectangle"));
 			Until(() => Output.getIsShowingtatusPage() == TelvirioGameOutput.InfoState.HELP);

@@ -187,13 +187,14 @@ partial class Session
 		SendDP(records);
 	}
 
-	/// <summary>the player in the middle of the screen: pp the player's tile on the screen, tl the screen's top-left</summary>
+	/// <summary>the player in the middle of the screen: tl the screen's top-left, then pp the player's tile on the screen
+	/// (the client takes the area's position as known at either, so the top-left goes first)</summary>
 	void TopLeft()
 	{
 		int ppx = Math.Max(1, scrW / 2), ppy = Math.Max(1, scrH / 2);
-		if (ppx != ppX || ppy != ppY) { Send("pp_" + P.K(ppx) + P.K(ppy)); ppX = ppx; ppY = ppy; }
 		int x = World.FixX(px - ppx), y = World.FixY(py - ppy);
 		if (!tlSent || x != tlX || y != tlY) { Send("tl_" + P.K(y) + P.K(x)); tlX = x; tlY = y; tlSent = true; }
+		if (ppx != ppX || ppy != ppY) { Send("pp_" + P.K(ppx) + P.K(ppy)); ppX = ppx; ppY = ppy; }
 	}
 
 	void Refresh()
