@@ -8,31 +8,23 @@ namespace Android.Views
 	[Flags]
 	public enum SystemUiFlags
 	{
-		Visible = 0,
-		LowProfile = 1,
 		HideNavigation = 2,
 		Fullscreen = 4,
 		LayoutStable = 256,
 		LayoutHideNavigation = 512,
 		LayoutFullscreen = 1024,
-		Immersive = 2048,
 		ImmersiveSticky = 4096
 	}
 
 	public enum StatusBarVisibility
 	{
-		Visible = 0,
-		Hidden = 1
 	}
 
 	public class View
 	{
 		public View(Android.Content.Context context)
 		{
-			Context = context;
 		}
-
-		public Android.Content.Context Context { get; }
 
 		public StatusBarVisibility SystemUiVisibility { get; set; }
 	}

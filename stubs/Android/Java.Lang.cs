@@ -36,10 +36,6 @@ namespace Java.Lang
 
 	public class Exception : System.Exception
 	{
-		public Exception()
-		{
-		}
-
 		public Exception(string message) : base(message)
 		{
 		}
