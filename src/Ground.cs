@@ -517,7 +517,6 @@ namespace JalsaTor
 			}
 			SetGroundWidthHeight(rows[0].Length, rows.Count);
 			filename = name;
-			identifier = null;
 			groundXY = new List<TPicture>[width, height];
 			groundXYSeen = new byte[width * height];
 			visualXY = new int[width, height];

@@ -175,7 +175,8 @@ namespace TelvirioTests
 
 			Tap(Field<Rectangle>(Output, "cancel_getCoordinates"));
 			Until(() => !TelvirioGameOutput.showgetcoordinates);
-			ServerGot(mark, "ke\u001b".Replace('\u001b', '.'));
+			// the server's log shows the escape as '.'
+			ServerGot(mark, "ke.");
 		}
 
 		[Fact]
