@@ -162,6 +162,26 @@ namespace TelvirioTests
 			Xdo("mousemove " + x + " " + y + " mousedown 1 sleep 0.25 mouseup 1 sleep 0.3");
 		}
 
+		/// <summary>
+		/// Taps again while the screen has not changed, as a player does when a tap got no answer: the launcher reads
+		/// the mouse once a frame, and a press that begins and ends between two slow frames is not seen at all
+		/// </summary>
+		public static void Tap(int x, int y, Func<bool> changed)
+		{
+			for (int i = 0; i < 5; i++)
+			{
+				Tap(x, y);
+				Stopwatch watch = Stopwatch.StartNew();
+				while (watch.Elapsed.TotalSeconds < 2)
+				{
+					if (changed())
+						return;
+					Thread.Sleep(50);
+				}
+			}
+			throw new TimeoutException("tapped " + x + ", " + y + " five times in vain");
+		}
+
 		public static void Tap(Rectangle r)
 		{
 			Tap(r.Center.X, r.Center.Y);

@@ -43,15 +43,21 @@ namespace TelvirioTests
 			foreach (string seen in storage.GetFileNames("visual_*"))
 				storage.DeleteFile(seen);
 			App.Game1.accountname = "";
-			TapPlay();
+			TapPlay(() => State != GamePage.GAMESTATE_APPSTARTED);
 			Until(() => State == GamePage.GAMESTATE_CREATEPLAYERCHOOSECHARACTER, 30);
-			Tap(360, 210 + occupation * 240 + 100);
+			// the list on its sign is seen before a row is tapped, and Wixomil's text, which shows at once over its bottom, while it shows
+			Color sign = ColourOf("graphics/talk/sign_oil");
+			Until(() =>
+			{
+				Shot shot = new Shot();
+				return shot.Has(new Rectangle(45, 1000, 20, 200), sign) && (!GamePage.gameGuide.guideTextShown() || shot.Has(Field<Rectangle>(Output, "guiderectangle"), Blend(GameGuide.TYPE_INFO, sign, 0.85f)));
+			});
+			Tap(360, 210 + occupation * 240 + 100, () => State != GamePage.GAMESTATE_CREATEPLAYERCHOOSECHARACTER);
 			Until(() => State == GamePage.GAMESTATE_LOGGININASPLAYEROKPLAYING && Me.exists && Output.mainarea != null && Output.mainarea.filename == "village" && Me.hp.Length > 0, 30);
 			Settled();
 			if (Output.getIsShowingtatusPage() != TelvirioGameOutput.InfoState.NONE)
 			{
-				Tap(360, 600);
-				Until(() => Output.getIsShowingtatusPage() == TelvirioGameOutput.InfoState.NONE);
+				Tap(360, 600, () => Output.getIsShowingtatusPage() == TelvirioGameOutput.InfoState.NONE);
 			}
 			GuideGone();
 		}
@@ -64,9 +70,12 @@ namespace TelvirioTests
 			Until(() => TelvirioGameOutput.leftscreenpos == Field<int>(Output, "mainarealeft") * TelvirioGameOutput.spritesize && TelvirioGameOutput.topscreenpos == Field<int>(Output, "mainareatop") * TelvirioGameOutput.spritesize);
 		}
 
-		public static void TapPlay()
+		/// <summary>
+		/// Taps PLAY, and again while the screen has not changed, if a change is given
+		/// </summary>
+		public static void TapPlay(Func<bool> changed = null)
 		{
-			Tap(360, (Field<int>(Output, "appstartedboxplaytop") + Field<int>(Output, "appstartedboxplaybottom")) / 2);
+			Tap(360, (Field<int>(Output, "appstartedboxplaytop") + Field<int>(Output, "appstartedboxplaybottom")) / 2, changed ?? (() => true));
 		}
 
 		/// <summary>
