@@ -29,7 +29,8 @@ namespace TelvirioTests
 	{
 		public const int Port = 2071;
 		public static readonly string Root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../.."));
-		static readonly string configuration = new DirectoryInfo(Path.Combine(AppContext.BaseDirectory, "..")).Name;
+		/// <summary>the build's configuration (Debug or Release), that of the game and the stand-in server too</summary>
+		public static readonly string Configuration = new DirectoryInfo(Path.Combine(AppContext.BaseDirectory, "..")).Name;
 		public Process Server;
 		/// <summary>the game's state and Wixomil's first text right after the start</summary>
 		public static int StartState;
@@ -69,7 +70,7 @@ namespace TelvirioTests
 
 		public void StartServer()
 		{
-			string dir = Path.Combine(Root, "stubs/GameServer/bin", configuration, "net10.0");
+			string dir = Path.Combine(Root, "stubs/GameServer/bin", Configuration, "net10.0");
 			foreach (string old in Directory.GetFiles(dir, "accounts*"))
 				File.Delete(old);
 			ProcessStartInfo start = new ProcessStartInfo("dotnet", "GameServer.dll " + Port) { WorkingDirectory = dir, RedirectStandardOutput = true, RedirectStandardError = true };
@@ -134,13 +135,23 @@ namespace TelvirioTests
 
 		public static void Until(Func<bool> condition, double seconds = 15)
 		{
+			if (!Within(condition, seconds))
+				throw new TimeoutException("waited " + seconds + " s in vain");
+		}
+
+		/// <summary>
+		/// Whether the condition comes true within the time
+		/// </summary>
+		static bool Within(Func<bool> condition, double seconds)
+		{
 			Stopwatch watch = Stopwatch.StartNew();
 			while (!condition())
 			{
 				if (watch.Elapsed.TotalSeconds > seconds)
-					throw new TimeoutException("waited " + seconds + " s in vain");
+					return false;
 				Thread.Sleep(50);
 			}
+			return true;
 		}
 
 		/// <summary>
@@ -171,13 +182,8 @@ namespace TelvirioTests
 			for (int i = 0; i < 5; i++)
 			{
 				Tap(x, y);
-				Stopwatch watch = Stopwatch.StartNew();
-				while (watch.Elapsed.TotalSeconds < 2)
-				{
-					if (changed())
-						return;
-					Thread.Sleep(50);
-				}
+				if (Within(changed, 2))
+					return;
 			}
 			throw new TimeoutException("tapped " + x + ", " + y + " five times in vain");
 		}

@@ -21,7 +21,7 @@ namespace TelvirioTests
 		{
 			Assert.Equal(GamePage.GAMESTATE_APPSTARTED, StartState);
 			Assert.StartsWith("Welcome to Telvirio. I'm Wixomil", StartGuide);
-			Assert.Equal(TouchPanel.EnabledGestures, GestureType.Tap | GestureType.Hold | GestureType.FreeDrag | GestureType.DragComplete | GestureType.Pinch | GestureType.PinchComplete);
+			Assert.Equal(GestureType.Tap | GestureType.Hold | GestureType.FreeDrag | GestureType.DragComplete | GestureType.Pinch | GestureType.PinchComplete, TouchPanel.EnabledGestures);
 
 			ToTitle();
 			Shot shot = new Shot();
@@ -63,14 +63,14 @@ namespace TelvirioTests
 		{
 			ToTitle();
 			Rectangle banner = Field<Rectangle>(Output, "buybannerrect");
-			Tap(banner.Center.X, banner.Center.Y);
+			Tap(banner);
 			Until(() => ConsoleText.ToString().Contains("remove_ads not paid"));
 			Assert.True(App._App.showBuyButtons());
 
 			PlayServices.Billing.AnswerPaidInTest(true);
 			try
 			{
-				Tap(banner.Center.X, banner.Center.Y);
+				Tap(banner);
 				Until(() => !App._App.showBuyButtons());
 				App.Game1.setaddsremoved4ever(false);
 				App.Game1.loadAccount();
@@ -97,7 +97,7 @@ namespace TelvirioTests
 			{
 				try
 				{
-					ProcessStartInfo start = new ProcessStartInfo("dotnet", "Telvirio.dll") { WorkingDirectory = Path.Combine(Root, "src/bin", new DirectoryInfo(Path.Combine(AppContext.BaseDirectory, "..")).Name, "net10.0"), RedirectStandardOutput = true };
+					ProcessStartInfo start = new ProcessStartInfo("dotnet", "Telvirio.dll") { WorkingDirectory = Path.Combine(Root, "src/bin", Configuration, "net10.0"), RedirectStandardOutput = true };
 					start.Environment["DISPLAY"] = display;
 					using (Process game = Process.Start(start))
 					{
