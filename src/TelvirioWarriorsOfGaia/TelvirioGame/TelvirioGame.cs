@@ -596,7 +596,7 @@ namespace JalsaTor
 					int start = fs.startindex;
 					int end = fs.InventoryGrid.Count;
 					if (end - start + 1 > itemlimit) {
-						end = (int)((itemlimit) - ((long)(start)));
+						end = (int)((itemlimit) + ((long)(start)));
 					}
 
 					int index = 0;
