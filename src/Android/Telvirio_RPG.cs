@@ -902,8 +902,8 @@ namespace JalsaTor
             GamePage.gameGuide.guidefont = normaltext;
 
 
-            int buyy = screenheight - screenwidth / buybanner.Width * buybanner.Height - (int)(wixomil.Height * wicomilscale);
-            buybannerrect = new Microsoft.Xna.Framework.Rectangle(0, buyy, screenwidth, screenwidth / buybanner.Width * buybanner.Height);
+            int buyy = screenheight - screenwidth * buybanner.Height / buybanner.Width - (int)(wixomil.Height * wicomilscale);
+            buybannerrect = new Microsoft.Xna.Framework.Rectangle(0, buyy, screenwidth, screenwidth * buybanner.Height / buybanner.Width);
         }
 
     }
