@@ -75,7 +75,7 @@ namespace JalsaTor
 			{
 				lock (sendbufferlock)
 				{
-					sendbuffer = sendbuffer.Substring(Math.Min(sendbuffertaken + 1, sendbuffer.Length)) + value;
+					sendbuffer = sendbuffer.Substring(Math.Min(sendbuffertaken > 0 ? sendbuffertaken + 1 : 0, sendbuffer.Length)) + value;
 					sendbuffertaken = 0;
 				}
 			}
