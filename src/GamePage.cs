@@ -1172,46 +1172,46 @@ namespace JalsaTor
 						client.Send (App.SendBuffer);
 						App.SendBuffer="";
 					}
-					string i=client.getTelvirioCommand();
-					if(i==null || i.Length<1){
+					string line=client.getTelvirioCommand();
+					if(line==null || line.Length<1){
 						if ((System.Environment.TickCount & int.MaxValue) - resettimer > 20000 || !client.Connected()) {
 							//Connection probably closed unsuccessfully, end quickly
 							reading=false;
 						}
 					}
-					else if(i.StartsWith("ds0"))
+					else if(line.StartsWith("ds0"))
 					{
-						filesize=System.Convert.ToInt32(i.Substring(3));
+						filesize=System.Convert.ToInt32(line.Substring(3));
 					}
-					else if(i.StartsWith("dc1"))
+					else if(line.StartsWith("dc1"))
 					{
 						reading=false;
 					}
-					else if(i.StartsWith("dc0"))
+					else if(line.StartsWith("dc0"))
 					{
-						for(int a=3;a<i.Length;a+=2)
+						for(int a=3;a<line.Length;a+=2)
 						{
-							char c = char.ConvertFromUtf32(int.Parse(i.Substring(a, 2), System.Globalization.NumberStyles.HexNumber))[0];
+							char c = char.ConvertFromUtf32(int.Parse(line.Substring(a, 2), System.Globalization.NumberStyles.HexNumber))[0];
 							downloadedfile.Write(c);
 						}
 						resettimer=System.Environment.TickCount & int.MaxValue;
 					}
-					else if(i.StartsWith("db0"))
+					else if(line.StartsWith("db0"))
 					{
-						for(int a=3;a<i.Length;a++)
+						for(int a=3;a<line.Length;a++)
 						{
 							char c = '\0';
-							if (i [a] == '#') {
+							if (line [a] == '#') {
 								a++;
-								if (i [a] == '0') {
+								if (line [a] == '0') {
 									c = '\n';
-								} else if (i [a] == '3') {
+								} else if (line [a] == '3') {
 									c = '\r';
-								} else if (i [a] == '5') {
+								} else if (line [a] == '5') {
 									c = '#';
 								}
 							} else {
-								c = i [a];
+								c = line [a];
 							}
 							if (c != '\0') {
 								downloadedfile.Write(c);
@@ -1219,7 +1219,7 @@ namespace JalsaTor
 						}
 						resettimer=System.Environment.TickCount & int.MaxValue;
 					}
-					else if(i.StartsWith("de")){
+					else if(line.StartsWith("de")){
 						downloadedfile.Flush();
 						downloadedmemory.Flush();
 						if (filesize == downloadedmemory.Length) {
@@ -1227,7 +1227,7 @@ namespace JalsaTor
 						}
 						reading = false;
 					}else{
-						extrareceived=extrareceived+i+"\r";
+						extrareceived=extrareceived+line+"\r";
 						if ((System.Environment.TickCount& int.MaxValue) - resettimer > 200000) {
 							//Extra received should not happen, but plan B: end read if data not received properly
 							reading=false;
@@ -1413,18 +1413,18 @@ namespace JalsaTor
 			return number;
 		}
 		public string enKilo(int value){
-			string xway="  ";
+			string number="  ";
 			if (value < 1000 && value >= 0) {
 				if (value < 10) {
-					xway = "00" + value;
+					number = "00" + value;
 				} else if (value < 100) {
-					xway = "0" + value;
+					number = "0" + value;
 				} else {
-					xway = "" + value;
+					number = "" + value;
 
 				}					
 			}
-			return xway;
+			return number;
 		}
 
 		long deLong(ref string data){
@@ -1564,11 +1564,11 @@ namespace JalsaTor
 					FormTalk.Caption = DeStr (ref command);
 					try{
 						FormTalk.type=TalkType.PERSON;
-						int caption=0;
+						int talktype=0;
 						if (command.Length > 0) {
-							caption = deInt (ref command);
+							talktype = deInt (ref command);
 						}
-						if (caption == 1) {
+						if (talktype == 1) {
 							FormTalk.type=TalkType.SIGN;
 						}
 					}catch(Exception e){
@@ -1771,8 +1771,7 @@ namespace JalsaTor
 					}
 					text = client.getTelvirioCommand ();
 					if (text!=null && text.Length > 0) {
-						DateTime datetime=DateTime.UtcNow;
-						lastreceived=datetime.Ticks;
+						lastreceived=DateTime.UtcNow.Ticks;
 						connected=true;
 						if (text.StartsWith ("DP") || text.StartsWith ("_") || text.StartsWith (".")) {
 							bool varfill2 = text.StartsWith (".");
@@ -1790,8 +1789,8 @@ namespace JalsaTor
 								int start = 0;
 								if (varfill2) {
 									Char c = text [0];
-									ytile = (int)c >> 4;
-									xtile = (int)c & 15;
+									ytile = c >> 4;
+									xtile = c & 15;
 									start = 1;
 								} else {
 									xtile = text [0] - 14;
@@ -1800,11 +1799,11 @@ namespace JalsaTor
 								}
 								int dp;
 								dp = (text [start] & 15) << 8;
-								dp += ((int)text [start + 1] & 254);
-								dp += ((int)text [start] & 16) >> 4;
-								int flip = ((int)text [start] & 128) >> 7;
-								int fliprotate = ((int)text [start] & 64) >> 6;
-								int rightangle = ((int)text [start] & 32) >> 5;
+								dp += (text [start + 1] & 254);
+								dp += (text [start] & 16) >> 4;
+								int mask = (text [start] & 128) >> 7;
+								int trans = (text [start] & 64) >> 6;
+								int allways = (text [start] & 32) >> 5;
 								if (text.Length > 4 && (fill || dpcommand)) {
 									text = text.Substring (4);
 								} else if (text.Length > 3 && varfill2) {
@@ -1812,7 +1811,7 @@ namespace JalsaTor
 								} else {
 									text="";
 								}
-								App._game.AddDP (xtile + App._game.processingarea.GroundLeft, ytile + App._game.processingarea.GroundTop, dp, flip != 0, fliprotate != 0, rightangle != 0);
+								App._game.AddDP (xtile + App._game.processingarea.GroundLeft, ytile + App._game.processingarea.GroundTop, dp, mask != 0, trans != 0, allways != 0);
 							}
 						}
 						else if(text.StartsWith("dp"))
@@ -1820,10 +1819,10 @@ namespace JalsaTor
 							int xtile=Convert.ToInt32 (text.Substring (3, 3));
 							int ytile=Convert.ToInt32 (text.Substring (6, 3));
 							int dp=Convert.ToInt32 (text.Substring (9, 4));
-							int flip=Convert.ToInt32 (text.Substring (13, 1));
-							int fliprotate=Convert.ToInt32 (text.Substring (14, 1));
-							int rightangle=Convert.ToInt32 (text.Substring (15, 1));
-							App._game.AddDP(xtile+App._game.processingarea.GroundLeft, ytile+App._game.processingarea.GroundTop, dp, flip!=0, fliprotate!=0, rightangle!=0);
+							int mask=Convert.ToInt32 (text.Substring (13, 1));
+							int trans=Convert.ToInt32 (text.Substring (14, 1));
+							int allways=Convert.ToInt32 (text.Substring (15, 1));
+							App._game.AddDP(xtile+App._game.processingarea.GroundLeft, ytile+App._game.processingarea.GroundTop, dp, mask!=0, trans!=0, allways!=0);
 						}
 						else if(text.StartsWith("dm0"))
 						{
@@ -1839,12 +1838,12 @@ namespace JalsaTor
 						else if(text.StartsWith("lc0"))
 						{
 							text = text.Substring (3);
-							int gcode = deKilo (ref text);
-							int lc = deKilo (ref text);
-							string photosend = DeStr (ref text);
-							string ownersend = DeStr (ref text);
+							int xtile = deKilo (ref text);
+							int ytile = deKilo (ref text);
+							string commands = DeStr (ref text);
+							string name = DeStr (ref text);
 
-							App._game.setCommandObjectName (gcode, lc, photosend, ownersend);
+							App._game.setCommandObjectName (xtile, ytile, commands, name);
 						}else if(text.StartsWith("st")){
 							player.Status(Convert.ToInt32(text.Substring (2, 2)), text.Substring (4));
 						}else if(text.StartsWith("ec")){
@@ -1854,8 +1853,7 @@ namespace JalsaTor
 						}else if(text.StartsWith("ca0")){
 							text = text.Substring (3);
 							string md5key=DeStr(ref text);
-							string re = solveChallenge (md5key);
-							client.Send ("ca0"+GamePage.enstr(re.ToUpper()));
+							client.Send ("ca0"+GamePage.enstr(solveChallenge (md5key).ToUpper()));
 
 						}else if(text.StartsWith("ok0")){
 							client.Send ("se0");
@@ -1949,12 +1947,12 @@ namespace JalsaTor
 							int xtile = deKilo (ref text);
 							int ytile = deKilo (ref text);
 							int imgfile = deInt (ref text);
-							int delete = deByte (ref text);
+							int add = deByte (ref text);
 							int episode = deKilo (ref text);
 							int episodenow = deKilo (ref text);
 							if (App._game.processingarea != null) {
 								
-         						if (delete == 1) {
+         						if (add == 1) {
 									 App._game.processingarea.AddPT (xtile, ytile, imgfile, episode, episodenow);
          						} else {
 									 App._game.processingarea.removePT (xtile, ytile);
@@ -2014,26 +2012,26 @@ namespace JalsaTor
 							char ttype=text[3];
 							string identifier=text.Substring(4, 8);
 							text = text.Substring (12);
-							int mode = deInt (ref text);
-							int smartspeed = deInt (ref text);
-							string name = DeStr (ref text);
-							string property1 = DeStr (ref text);
-							string property2 = DeStr (ref text);
+							int width = deInt (ref text);
+							int height = deInt (ref text);
+							string filename = DeStr (ref text);
+							string displayname = DeStr (ref text);
+							string surroundname = DeStr (ref text);
 							int vd = deInt (ref text);
-							int speed = deInt (ref text);
-							int attackPower = deInt (ref text);
+							int lighttype = deInt (ref text);
+							int groundtype = deInt (ref text);
 
 
 							areacreatedlasttime=App._game.AreaName(ttype,
 								identifier,
-								mode,
-								smartspeed,
-								name,
-								property1,
-								property2,
+								width,
+								height,
+								filename,
+								displayname,
+								surroundname,
 								vd,
-								speed,
-								attackPower);
+								lighttype,
+								groundtype);
 							if (ttype == Ground.GROUNDTYPE_GAMEAREA || areacreatedlasttime) {
 								client.Send("wh"+
 									enInt(App._game.ScreenXWidth())+
@@ -2111,36 +2109,36 @@ namespace JalsaTor
 							int absolutex=App._game.mainarea.FixX(xway+App._game.mainarea.GroundLeft);
 							int absolutey=App._game.mainarea.FixY(yway+App._game.mainarea.GroundTop);
 
-							int health=(int)text [3] - 14;
-							int maxhealth = -1;
+							int damage=text [3] - 14;
+							int healthpercent = -1;
 							if (text.Length > 4) {
-								maxhealth=(int)text [4] - 14;
+								healthpercent=text [4] - 14;
 							}
 
 							Color color = Color.Red;
 							if (absolutex == App._game.playerXY ().X && absolutey == App._game.playerXY ().Y) {
 								color = Color.LightPink;
 							}
-							App._game.mainarea.AddText(TNoteImage.Texttype.HEALTHBAR, absolutex, absolutey, "" + (-health), maxhealth, color, TelvirioGameOutput.largetext, null, 10);
+							App._game.mainarea.AddText(TNoteImage.Texttype.HEALTHBAR, absolutex, absolutey, "" + (-damage), healthpercent, color, TelvirioGameOutput.largetext, null, 10);
 						}
 						else if(text.StartsWith("dt")){
 							text=text.Substring(3);
 							int xway=deKilo(ref text);
 							int yway=deKilo(ref text);
-							string sum=DeStr(ref text);
+							string hovertext=DeStr(ref text);
 							Dictionary<string, string> dic=new Dictionary<string, string>();
 							string extra=DeStr(ref text);
 							if (extra.Length > 0) {
 								string[] parts=extra.Split ('|');
-								foreach (string parttt in parts) {
-									string[] keyval = parttt.Split ('=');
+								foreach (string part in parts) {
+									string[] keyval = part.Split ('=');
 									if (keyval.Length > 1) {
 										dic.Add (keyval [0].ToLower(), keyval [1].ToLower());
 									}
 								}
 							}
 							dic.Add ("textdeltay", "" + ((-TelvirioGameOutput.spritesize / 3)));
-							App._game.mainarea.AddText(TNoteImage.Texttype.HOVERTEXT, xway, yway, sum, Ground.NOMOVEMENT, Color.White, TelvirioGameOutput.normaltext, dic, 10);
+							App._game.mainarea.AddText(TNoteImage.Texttype.HOVERTEXT, xway, yway, hovertext, Ground.NOMOVEMENT, Color.White, TelvirioGameOutput.normaltext, dic, 10);
 						}else if(text.StartsWith("an")){
 							text=text.Substring(3);
 							string analyticsdata=DeStr(ref text);
@@ -2192,9 +2190,9 @@ namespace JalsaTor
 							try{
 								text = text.Substring (3).ToLower();
 								string wavname = DeStr (ref text);
-								int xway=deInt(ref text);
-								int yway=deInt(ref text);
-								App._game.playWav(wavname, xway, yway);
+								int balance=deInt(ref text);
+								int volume=deInt(ref text);
+								App._game.playWav(wavname, balance, volume);
 								}catch(Exception e){
 								Console.Write ("Invalid Sound play wa-command:'"+originaltext+"'");
 								Console.WriteLine (e.StackTrace);
