@@ -86,7 +86,7 @@ namespace JalsaTor
                     	App.Game1.rated = 1;
                     	App.Game1.saveAccount();
                     }
-                    else if (level > Player.V_CON && App.Game1.rated == 2)
+                    else if (level > 10 && App.Game1.rated == 2)
                     {
                     	App.Game1.rated = 3;
                         App.Game1.saveAccount();
@@ -114,17 +114,17 @@ namespace JalsaTor
         	try
         	{
         		int h = (int)System.Math.Floor(totalplaytime/3600d);
-        		int m = (int)System.Math.Floor((double)(totalplaytime - h*3600)/60d);
+        		int m = (int)System.Math.Floor((totalplaytime - h*3600)/60d);
         		int s = (int)(totalplaytime - (h*3600) - (m*60));
         		
-        		string minuttiaflusenominutit = "";
+        		string minuutteja = "";
         		string sekunteja = "";
-        		if (m < V_CON)
-        			minuttiaflusenominutit = "0";
-        		if (s < V_CON)
+        		if (m < 10)
+        			minuutteja = "0";
+        		if (s < 10)
         			sekunteja = "0";
         		
-        		totalplaytimetext = "" + h + ":" + minuttiaflusenominutit + m + ":" + sekunteja + s;
+        		totalplaytimetext = "" + h + ":" + minuutteja + m + ":" + sekunteja + s;
 
         	}
         	catch
@@ -240,18 +240,18 @@ namespace JalsaTor
 				
 				if (value != null && value.IndexOf("/") > 0)
 				{
-					string hpmax_ = value.Substring(0, value.IndexOf("/")).Trim();
+					string currenthptext = value.Substring(0, value.IndexOf("/")).Trim();
 					try{
-						int raha = 0;
 						int currenthp = 0;
-					    if (int.TryParse(hpmax_, out raha))
+						int maxhp = 0;
+					    if (int.TryParse(currenthptext, out currenthp))
 					    {
-					        if (raha < hp_value)
+					        if (currenthp < hp_value)
 					        {
 					        	int hpprosentti = 100;
-					        	if (int.TryParse(value.Substring(value.IndexOf("/")+1).Trim(),  out currenthp))
+					        	if (int.TryParse(value.Substring(value.IndexOf("/")+1).Trim(),  out maxhp))
 					        	{
-					        		hpprosentti = (int)(( 1.0 - ((float)raha/(float)currenthp)) * 100);
+					        		hpprosentti = (int)(( 1.0 - ((float)currenthp/(float)maxhp)) * 100);
 					        		if (hpprosentti > 100)
 					        			hpprosentti = 100;
 					        		if (hpprosentti < 0)
@@ -260,7 +260,7 @@ namespace JalsaTor
 					        	if (hpprosentti > 75)
 					        		((Vibrator)App._App.GetSystemService(Android.Content.Context.VibratorService)).Vibrate(hpprosentti);
 					        }
-					        hp_value = raha;
+					        hp_value = currenthp;
 					    }
 					}
 					catch (Exception)
