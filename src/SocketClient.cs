@@ -149,8 +149,7 @@ namespace JalsaTor
                     state = States.DISCONNECTED;
                     if (!App.Game1.getDied() && App.Game1.getGameState() != GamePage.GAMESTATE_USERCLOSING && App.Game1.getGameState() != GamePage.GAMESTATE_APPSTARTED)
                     {
-                        string txt = "Your connection to Talaria was lost! Please connect again. ";
-                        App._App.ShowAlert(txt);
+                        App._App.ShowAlert("Your connection to Talaria was lost! Please connect again. ");
                         App.Game1.toMainScreen(false);
                     }
                 }

@@ -84,12 +84,12 @@ namespace JalsaTor
 
         public override short getPicture()
         {
-            if ((int) HP < 0)
+            if (HP < 0)
                 return (short) BrokenPicture;
-            short AnimatedPicture = base.getPicture();
+            short result = base.getPicture();
             if (Animated())
-                AnimatedPicture = this.AnimatedPicture(AnimatedPicture);
-            return AnimatedPicture;
+                result = AnimatedPicture(result);
+            return result;
         }
 
         private short BounceAnimateStage(short add)
@@ -139,10 +139,10 @@ namespace JalsaTor
             switch (AnimatedValue)
             {
                 case 1:
-                    result = (short) (result + (short) BounceAnimateStage((short) (X % 3)));
+                    result = (short) (result + BounceAnimateStage((short) (X % 3)));
                     break;
                 case 255:
-                    result = (short) (result + (short) RoundAnimateStage((short) (X % 3)));
+                    result = (short) (result + RoundAnimateStage((short) (X % 3)));
                     break;
             }
 
