@@ -1507,7 +1507,7 @@ namespace JalsaTor
 				command = command.Substring (3);
 				FormShop.caption = DeStr (ref command);
 				FormShop.InventoryGrid.Clear ();
-				FormShop.BueyrMoney = Convert.ToInt32 (DeStr (ref command));
+				FormShop.BuyerMoney = Convert.ToInt32 (DeStr (ref command));
 				FormShop.browse = false;
 				FormShop.maxshowcount = TelvirioGameOutput.shopformheight / ((TelvirioGameOutput.normaltext.LineSpacing + TFormShop.shopitemspacer) * 2) - 3;
 				parsed = true;
@@ -1519,7 +1519,7 @@ namespace JalsaTor
 				parsed = true;
 			} else if (command.StartsWith ("pm")) {
 				command = command.Substring (3);
-				FormShop.BueyrMoney = deInt (ref command);
+				FormShop.BuyerMoney = deInt (ref command);
 				parsed = true;
 			} else if (command.StartsWith ("sa")) {
 				command = command.Substring (3);

@@ -30,7 +30,7 @@ namespace JalsaTor
     public bool browse;
     public string caption;
     public string youhave;
-    public int BueyrMoney;
+    public int BuyerMoney;
     public bool ButBuyVisible;
     public bool ButSellVisible;
     public bool CanSelect;

@@ -630,7 +630,7 @@ namespace JalsaTor
 						int ybutton = startx + ctalkwidth - extraoffset - 50 - ((int)(shop_buy.Width*bottomiconscale));
 						int ytext = buttx + 35 + deltaypos;
 						if (fs.ButBuyVisible) {
-							if (fs.BueyrMoney >= item.money) {
+							if (fs.BuyerMoney >= item.money) {
 								spriteBatch.Draw (
 									shop_buy,
 									new Rectangle (ybutton,
@@ -645,7 +645,7 @@ namespace JalsaTor
 							}
 						} else {
 
-							if (fs.BueyrMoney >= item.money) {
+							if (fs.BuyerMoney >= item.money) {
 								spriteBatch.Draw (
 									shop_sell,
 									new Rectangle (ybutton,
@@ -668,7 +668,7 @@ namespace JalsaTor
 							getPicture (TElement.PICTURE_SELECTEDBACKGROUND),
 							Color.Gray);
 
-						if (fs.BueyrMoney >= item.money) {
+						if (fs.BuyerMoney >= item.money) {
 							spriteBatch.Draw (
 								foreground,
 								new Rectangle (x, y, spritesize + 5, spritesize + 5),

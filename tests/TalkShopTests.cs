@@ -58,7 +58,7 @@ namespace TelvirioTests
 			Command(29, 9, 3);
 			TFormShop shop = App.Game1.FormShop;
 			Until(() => shop.visible && shop.ButBuyVisible && shop.InventoryGrid.Count == 7);
-			Assert.Equal(60, shop.BueyrMoney);
+			Assert.Equal(60, shop.BuyerMoney);
 			ShopItem apple = shop.InventoryGrid.Single(i => i.name == "Apple");
 			Assert.Equal(2, apple.money);
 			Until(() => apple.rect.Width > 0);
@@ -67,7 +67,7 @@ namespace TelvirioTests
 			int mark = Mark();
 			Tap(apple.rect);
 			ServerGot(mark, "sB " + shop.InventoryGrid.IndexOf(apple));
-			Until(() => Me.money == "58" && shop.BueyrMoney == 58);
+			Until(() => Me.money == "58" && shop.BuyerMoney == 58);
 			lock (Player.pickitems)
 				Assert.Contains(Player.pickitems, p => p.picture == 206);
 
