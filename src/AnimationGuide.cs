@@ -127,7 +127,7 @@ namespace JalsaTor
                             y = agp.xy.startypos;
                         }
                         hg.handpos = new Point(x, y);
-                        hg.fingershadowpos = new Point((int)(x - 0 * TelvirioGameOutput.spritesize), (int)(y + TelvirioGameOutput.spritesize * 0.5f));
+                        hg.fingershadowpos = new Point(x - 0 * TelvirioGameOutput.spritesize, (int)(y + TelvirioGameOutput.spritesize * 0.5f));
 
                         hg.holding = true;
                     }
@@ -143,7 +143,7 @@ namespace JalsaTor
                             }
 
                             int x = (int)(getX(agp.xy.startx, g) - currentx + 0.5) * TelvirioGameOutput.spritesize - ddx;
-                            int y = (int)(getY(agp.xy.starty, g) - currenty) * TelvirioGameOutput.spritesize - ddy;
+                            int y = (getY(agp.xy.starty, g) - currenty) * TelvirioGameOutput.spritesize - ddy;
                             if (agp.xy.startabsolute)
                             {
                                 x = agp.xy.startxpos;

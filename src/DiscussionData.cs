@@ -140,7 +140,7 @@ namespace JalsaTor
         return value.Replace('\u0002', ' ').Replace('\n', ' ').Replace('\r', ' ').Trim(' ');
       }
 
-      public static string[] WrapText(string text, SpriteFont font, int textWidthInLoMetric, bool special)
+      public static string[] WrapText(string text, SpriteFont font, int textWidth, bool special)
       {
         List<SplitInfo> word_list = new List<SplitInfo>(text.Split(' ').Select(x => new SplitInfo { SplitChar = " ", Word = x }));
         StringBuilder lines = new StringBuilder();
@@ -153,7 +153,7 @@ namespace JalsaTor
         {
           var line = checkString((str + word.SplitChar).TrimStart(' ') + word_list[0].Word);
       
-          if (str != string.Empty && ((GetWidth(line, font) > (textWidthInLoMetric - 20) || word_list[0].Word.StartsWith("["))) && !spec)
+          if (str != string.Empty && ((GetWidth(line, font) > (textWidth - 20) || word_list[0].Word.StartsWith("["))) && !spec)
           {
             if(word_list[0].Word.StartsWith("[")) spec = false;
             lines.Append(str.TrimEnd() + "\n");
@@ -184,9 +184,7 @@ namespace JalsaTor
         } while (true);
 
         lines.Append(str.TrimEnd() + "\n");
-        string tempString = lines.ToString();
-
-        return tempString.TrimEnd().Split('\n');
+        return lines.ToString().TrimEnd().Split('\n');
       }
 
       public void addTextLine(string text, int c)

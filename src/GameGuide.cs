@@ -198,7 +198,7 @@ namespace JalsaTor
                         {
 
 
-                            RoutePoint currpoint = (RoutePoint)currentroute.currentpoint.Value;
+                            RoutePoint currpoint = currentroute.currentpoint.Value;
 
                         }
                 }
@@ -268,8 +268,7 @@ namespace JalsaTor
         {
             if (guidetexts.Count > 0)
             {
-                GuideItemText t = guidetexts.Dequeue();
-                startItem(t, immediatly);
+                startItem(guidetexts.Dequeue(), immediatly);
             }
         }
 
@@ -510,8 +509,7 @@ namespace JalsaTor
                                 {
                                     tasktype = ftasktype;
                                     textparam.Add(null);
-                                    String[] all = text1.Split('|');
-                                    selectionparam.Add(all);
+                                    selectionparam.Add(text1.Split('|'));
                                 }
                             else
                             {
