@@ -18,8 +18,7 @@ namespace JalsaTor
                 {
                     {
 
-                        DateTime utcnow = DateTime.UtcNow;
-                        if (utcnow.Ticks - App._game.lastusertime > (long)1e8 * 6)
+                        if (DateTime.UtcNow.Ticks - App._game.lastusertime > (long)1e8 * 6)
                         {
                             TargetElapsedTime = TimeSpan.FromSeconds(1f / 6.6666666666666666666666666666667f * 1);
                         }
@@ -43,9 +42,7 @@ namespace JalsaTor
                 mainarea.processText();
                 Player.processPicItem();
                 int state = App.Game1.getGameState();
-                GamePadState gamePadState = GamePad.GetState(PlayerIndex.One);
-                GamePadButtons gamePadButtons = gamePadState.Buttons;
-                if (gamePadButtons.Back == ButtonState.Pressed || getBackPressed())
+                if (GamePad.GetState(PlayerIndex.One).Buttons.Back == ButtonState.Pressed || getBackPressed())
                 {
                     if (state == GamePage.GAMESTATE_APPSTARTED)
                     {
@@ -522,7 +519,7 @@ namespace JalsaTor
                                 }
                                 else if (getCommandMenu() == 0)
                                 {
-                                    if ((DateTime.UtcNow.Ticks - lastcommandtime > (long)3000000))
+                                    if ((DateTime.UtcNow.Ticks - lastcommandtime > 3000000))
                                     {
                                         TouchCoordinates se = worldXYObject(fclickx, fclicky, spritesize / 2);
                                         ClearMovement();
@@ -538,12 +535,12 @@ namespace JalsaTor
                                             commandmenuscale = 0.99f;
                                             setLastCommandPos(se);
                                             setCommandObjectName(-1, -1, null, null);
-                                            Ground iynvenCheck = null;
+                                            Ground topinventory = null;
                                             if (inventoryareas.Count > 0)
                                             {
-                                                iynvenCheck = inventoryareas[inventoryareas.Count - 1];
+                                                topinventory = inventoryareas[inventoryareas.Count - 1];
                                             }
-                                            if (showFullInventory() && se.g != iynvenCheck)
+                                            if (showFullInventory() && se.g != topinventory)
                                             {
                                                 App.Send("ke" + COMMAND_ESC);
                                             }
@@ -698,23 +695,23 @@ namespace JalsaTor
                                     else
                                     {
                                         TouchCoordinates clickedmap = worldXYObject(clickx, clicky, spritesize / 4);
-                                        Ground iynvenCheck = null;
+                                        Ground topinventory = null;
                                         if (inventoryareas.Count > 0 && showFullInventory())
                                         {
-                                            iynvenCheck = inventoryareas[inventoryareas.Count - 1];
+                                            topinventory = inventoryareas[inventoryareas.Count - 1];
                                         }
-                                        if (showFullInventory() && clickedmap.g != iynvenCheck)
+                                        if (showFullInventory() && clickedmap.g != topinventory)
                                         {
                                             inventorySwitch();
                                         }
                                         else
-                                            if (selecteditem == 3 && clickedmap.g == mainarea)
+                                            if (selecteditem == SELECTED_ITEM_ATTACK && clickedmap.g == mainarea)
                                         {
                                             lastattacktime = DateTime.UtcNow.Ticks;
                                             App.Send("ke" + COMMAND_ATTACK + " " + App.Game1.enInt(clickedmap.x) + App.Game1.enInt(clickedmap.y) + GamePage.enstr(clickedmap.g.identifier));
                                         }
                                         else
-                                            if (selecteditem == 2 || clickedmap.g != mainarea)
+                                            if (selecteditem == SELECTED_ITEM_WALK || clickedmap.g != mainarea)
                                         {
                                             if (App.Game1.getGameState() == GamePage.GAMESTATE_LOGGININASPLAYEROKPLAYING)
                                             {
@@ -812,12 +809,12 @@ namespace JalsaTor
                                         if (draggingmove)
                                         {
                                             TouchCoordinates destination = worldXYObject(dragcurrentpos.X, dragcurrentpos.Y, 0);
-                                            Ground iynvenCheck = null;
+                                            Ground topinventory = null;
                                             if (inventoryareas.Count > 0)
                                             {
-                                                iynvenCheck = inventoryareas[inventoryareas.Count - 1];
+                                                topinventory = inventoryareas[inventoryareas.Count - 1];
                                             }
-                                            if (dragstartplace.g == iynvenCheck && destination.g == mainarea)
+                                            if (dragstartplace.g == topinventory && destination.g == mainarea)
                                             {
                                                 if (dragcurrentpos.X % iconspacerx < (shield_small.Height - 30) && (int)((float)((double)dragcurrentpos.X / (double)iconsxpos * 5f)) == 4 && dragcurrentpos.Y > iconsypos)
                                                 {
@@ -828,7 +825,7 @@ namespace JalsaTor
                                                     App.Send("ke" + COMMAND_DROP + " " + App.Game1.enInt(dragstartplace.x) + App.Game1.enInt(dragstartplace.y) + GamePage.enstr(dragstartplace.g.identifier));
                                                 }
                                             }
-                                            else if (dragstartplace.g == mainarea && destination.g == iynvenCheck)
+                                            else if (dragstartplace.g == mainarea && destination.g == topinventory)
                                             {
                                                 if (dragcurrentpos.X % iconspacerx < (shield_small.Height * bottomiconscale - 30) && (int)((float)((double)dragcurrentpos.X / (double)iconsxpos * 5f)) == 4)
                                                 {
@@ -880,7 +877,7 @@ namespace JalsaTor
                                     f_spritesize = spritesize;
                                 }
 
-                                float dd = ((float)(old_dist - new_dist)) / screenwidth;
+                                float dd = (old_dist - new_dist) / screenwidth;
                                 f_spritesize = (f_spritesize) * (1 - dd);
 
                                 if (f_spritesize < (screenwidth / 20)) f_spritesize = (screenwidth / 20);
