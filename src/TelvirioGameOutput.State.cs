@@ -337,8 +337,7 @@ namespace  JalsaTor
 					}
 					return;
 				}
-				string joined = echotexts[0] + s;
-				string[] parts = split(joined);
+				string[] parts = split(echotexts[0] + s);
 				echotexts[0] = parts[0];
 				for (int i = 1; i < parts.Length; i++)
 				{
@@ -795,7 +794,7 @@ namespace  JalsaTor
 					if (volume < -4000) volume = -4000;
 					if (volume > 0) volume = 0;
 
-					float fvol = 0.5f*((float)(1.0f + ((float)volume) / 2000f));
+					float fvol = 0.5f*(1.0f + volume / 2000f);
 					if (fvol > 1) fvol = 1f;
 					if (pan > 10000) pan = 100000;
 					if (pan < -10000) pan = -10000;
@@ -818,7 +817,7 @@ namespace  JalsaTor
 								{
 									si.Pitch = 0f;
 									si.Volume = fvol;
-									float fpan = ((float)pan) / 10000f;
+									float fpan = pan / 10000f;
 									if (fpan < -1f) fpan = -1f;
 									else if (fpan > 1f) fpan = 1f;
 									si.Play();
@@ -861,8 +860,8 @@ namespace  JalsaTor
 					{
 						updatedtltime = System.DateTime.UtcNow.Ticks;
 
-						leftscreenpos += (int)(((float)1f) * spritesize * tldx);
-						topscreenpos += (int)(((float)1f) * spritesize * tldy);
+						leftscreenpos += (int)(1f * spritesize * tldx);
+						topscreenpos += (int)(1f * spritesize * tldy);
 						return true;
 					}
 				}
