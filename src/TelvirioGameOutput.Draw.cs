@@ -171,10 +171,10 @@ namespace JalsaTor
                 int shiftleft = 0, shifttop = 0;
                 lock (TelvirioGameOutput.lockscreenpos)
                 {
-                    leftareapos = (int)leftscreenpos / spritesize;
-                    toparepos = (int)topscreenpos / spritesize;
-                    shiftleft = (int)leftscreenpos % spritesize;
-                    shifttop = (int)(topscreenpos % spritesize + mainyposdelta);
+                    leftareapos = leftscreenpos / spritesize;
+                    toparepos = topscreenpos / spritesize;
+                    shiftleft = leftscreenpos % spritesize;
+                    shifttop = topscreenpos % spritesize + mainyposdelta;
                 }
 
                 int screenspriteswide = screenwidth / spritesize + 1;
@@ -229,8 +229,8 @@ namespace JalsaTor
                                         {
                                             // draw image
                                             Vector2 vec = new Vector2((int)(x * spritesize - shiftleft + cx.picturex + cx.width / 2), (int)(y * spritesize - shifttop + cx.picturey + cx.height / 2));
-                                            Vector2 c2 = new Vector2(cx.width / 2, cx.height / 2);
-                                            spriteBatch.Draw(cx.image, vec, null, Color.White * distancexy, cx.rotation, c2, cx.scale, SpriteEffects.None, 0);
+                                            Vector2 origin = new Vector2(cx.width / 2, cx.height / 2);
+                                            spriteBatch.Draw(cx.image, vec, null, Color.White * distancexy, cx.rotation, origin, cx.scale, SpriteEffects.None, 0);
 
                                         }
 
@@ -325,11 +325,11 @@ namespace JalsaTor
                     int textpos = 0;
                     SpriteFont usedfont = normaltext;
 
-                    float coef3 = displaySizeCoef;
+                    float logoscale = displaySizeCoef;
                     string playtext = "PLAY";
                     string settingstext = "ABOUT";
                     int logoposdelta = 50;
-                    coef3 = 0.7f * screenwidth / logo.Width;
+                    logoscale = 0.7f * screenwidth / logo.Width;
 
                     if (screenheight > 1450)
                     {
@@ -338,7 +338,7 @@ namespace JalsaTor
 
                         if (screenheight > 1920)
                         {
-                            textpos += (int)(float)(20f * screenwidth / 1080f);
+                            textpos += (int)(20f * screenwidth / 1080f);
                         }
                     }
                     else if (screenheight > 800)
@@ -368,9 +368,9 @@ namespace JalsaTor
                     int stw = (int)(screenwidth / 2 - usedfont.MeasureString(settingstext).X / 2);
                     DrawText(settingstext, stw, appstartedboxsettingstop + 70 + textpos, usedfont, Color.Black, Color.DarkGray, 3);
 
-                    int logowb = (int)(screenwidth / 2 - logo.Width * coef3 / 2);
+                    int logowb = (int)(screenwidth / 2 - logo.Width * logoscale / 2);
 
-                    spriteBatch.Draw(logo, new Microsoft.Xna.Framework.Rectangle(logowb, appstartedboxsettingsbottom + logoposdelta, (int)(logo.Width * coef3), (int)(logo.Height * coef3)), Color.White);
+                    spriteBatch.Draw(logo, new Microsoft.Xna.Framework.Rectangle(logowb, appstartedboxsettingsbottom + logoposdelta, (int)(logo.Width * logoscale), (int)(logo.Height * logoscale)), Color.White);
 
               
                     if (App.Game1.manualseikkaserver)
@@ -395,7 +395,7 @@ namespace JalsaTor
                         int ii = 0;
 
                         drawMenuBox(100, talkformtop, screenwidth - 100, screenheight - talkformtop, true);
-                        spriteBatch.DrawString(largetext, "Select your player", new Vector2((float)110, (float)(talkformtop + 10)), Color.Black);
+                        spriteBatch.DrawString(largetext, "Select your player", new Vector2(110, talkformtop + 10), Color.Black);
                         drawMenuBox(100, talkformtop, screenwidth - 100, talkformtop + 80, false);
 
                         foreach (string g in App.Game1.players)
@@ -520,9 +520,7 @@ namespace JalsaTor
                             {
                                 Vector2 textsize = largetext.MeasureString(g.getCharacterName());
 
-                                float resizer = bottomiconscale;
-
-                                shiftx += (int)(chtrs.Width * resizer);
+                                shiftx += (int)(chtrs.Width * bottomiconscale);
 
                                 spriteBatch.Draw(
                                 chtrs,
@@ -613,7 +611,7 @@ namespace JalsaTor
                         }
 
                         drawMenuBox(infoxpos, infoypos + 10, infoxpos + talkwidth - listsidecoef - infoboxcoef / 2, infoypos + 120, true);
-                        spriteBatch.DrawString(largetext, "Select Target", new Vector2((float)95 - textxcoef, (float)(infoypos + textpos)), Color.Black);
+                        spriteBatch.DrawString(largetext, "Select Target", new Vector2(95 - textxcoef, infoypos + textpos), Color.Black);
 
                         int canceldim = infoypos + 120 - (infoypos + 10) - 15;
                         cancel_getCoordinates = new Microsoft.Xna.Framework.Rectangle(talkwidth - listsidecoef - 25 - infoxpos - textxcoef - infoboxcoef, infoypos + 15, canceldim, canceldim);
@@ -696,16 +694,16 @@ namespace JalsaTor
         public void initSPriteSize()
         {
 
-            double coef7 = 1;
+            double helpiconscale = 1;
 
             if (screenwidth > 766)
             {
-                coef7 = 1.5;
+                helpiconscale = 1.5;
             }
 
 
-            int helprw = (int)(icon_help.Width * displaySizeCoef * coef7);
-            int helprh = (int)(icon_help.Width * displaySizeCoef * coef7);
+            int helprw = (int)(icon_help.Width * displaySizeCoef * helpiconscale);
+            int helprh = (int)(icon_help.Width * displaySizeCoef * helpiconscale);
             int helpry = 60;
 
             int helprx = (screenwidth - helprw) / 2;
@@ -754,7 +752,7 @@ namespace JalsaTor
                     }
                     else
                     {
-                        spritesize = (int)(float)(72f * screenwidth / 1080f);
+                        spritesize = (int)(72f * screenwidth / 1080f);
                     }
 
                     origspritesize = (int)(spritesize * 1.66);
@@ -777,10 +775,10 @@ namespace JalsaTor
 
                 appstartedboxleft = (int)(screenwidth / 2 - (0.1) * screenwidth);
                 appstertedboxright = (int)(screenwidth / 2 + (0.1) * screenwidth);
-                appstartedboxplaytop = (int)(float)(330f * screenwidth / 1080);
-                appstartedboxplaybottom = (int)(float)(530f * screenwidth / 1080);
-                appstartedboxsettingstop = (int)(float)(700f * screenwidth / 1080);
-                appstartedboxsettingsbottom = (int)(float)(900f * screenwidth / 1080);
+                appstartedboxplaytop = (int)(330f * screenwidth / 1080);
+                appstartedboxplaybottom = (int)(530f * screenwidth / 1080);
+                appstartedboxsettingstop = (int)(700f * screenwidth / 1080);
+                appstartedboxsettingsbottom = (int)(900f * screenwidth / 1080);
             }
             else
             {
@@ -865,7 +863,7 @@ namespace JalsaTor
                 wearlocations = wearlocations3to2;
                 leftmenuscale /= (displayscale / 0.56f);
                 bottomiconscale /= (displayscale / 0.56f);
-                spritesize = (int)Java.Lang.Math.Round(spritesize * 0.8f);
+                spritesize = Java.Lang.Math.Round(spritesize * 0.8f);
             }
 
             GamePage.gameGuide.width = screenwidth - (int)(wixomil.Width * wicomilscale) - (int)(30f * bottomiconscale);
@@ -884,8 +882,8 @@ namespace JalsaTor
             int eowposythird = screenheight / 3;
             int eowposy2 = (int)(screenheight * 0.55f);
 
-            int exitokwidth = (int)((float)ok_sign.Width * widthcoef);
-            int exitokheight = (int)((float)ok_sign.Height * widthcoef);
+            int exitokwidth = (int)(ok_sign.Width * widthcoef);
+            int exitokheight = (int)(ok_sign.Height * widthcoef);
 
             int oktopdelta = 80;
             if (screenwidth > 719)
