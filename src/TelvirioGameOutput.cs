@@ -377,8 +377,8 @@ namespace JalsaTor
 
                 float starty = startypos();
 
-                float coef = (float)(-(inventoryarea.yposdelta - origspritesize) - starty) / (float)torso.Height;
-                int xreal = (int)((float)(screenwidth / 2 - torso.Width / 2 * coef));
+                float coef = (-(inventoryarea.yposdelta - origspritesize) - starty) / torso.Height;
+                int xreal = (int)(screenwidth / 2 - torso.Width / 2 * coef);
                 spriteBatch.Draw(torso, new Rectangle(xreal, (int)starty, (int)(torso.Width * coef), (int)(torso.Height * coef)), inventorycolor);
 
                 try
@@ -483,7 +483,7 @@ namespace JalsaTor
                     top = topscreenpos / spritesize;
                 }
 
-                bool[,] blocking = new bool[wx, wy];
+                bool[,] walkable = new bool[wx, wy];
                 try
                 {
                     for (int c = 0; c < wx; c++)
@@ -510,7 +510,7 @@ namespace JalsaTor
                                     }
                                 }
                             }
-                            blocking[c, c2] = isfree;
+                            walkable[c, c2] = isfree;
                         }
                     }
 
@@ -524,7 +524,7 @@ namespace JalsaTor
 
 
 
-                List<Point> path = new PathFinder(new SearchParameters(new Point(App.Game1.player.deltaxpos, App.Game1.player.deltaypos), new Point(targetx, targety), blocking)).FindPath();
+                List<Point> path = new PathFinder(new SearchParameters(new Point(App.Game1.player.deltaxpos, App.Game1.player.deltaypos), new Point(targetx, targety), walkable)).FindPath();
 
                 Point pold = new Point(App.Game1.player.deltaxpos, App.Game1.player.deltaypos);
                 String finalpath = "";
