@@ -125,7 +125,7 @@ namespace JalsaTor {
 						for (int x = mainarea.minseenx; x <= mainarea.maxseenx; x++) {
 							try {
 								if (mainarea.groundXYSeen [x + y * mainarea.getWidth ()] == 1) {
-								List<TPicture> tlist = (List<TPicture>)mainarea.getDP (x, y);
+								List<TPicture> tlist = mainarea.getDP (x, y);
 									if (tlist != null) {
 										lock (tlist) {
 											foreach (TPicture pp in tlist) {
@@ -151,11 +151,11 @@ namespace JalsaTor {
 
 						}
 					//player 
-					Point pohl = playerXY ();
+					Point playerpos = playerXY ();
 					int xx2 = mainarea.minseenx-2;
 					int yy2 = mainarea.minseeny-2;
-					int pposx = pohl.X;
-					int pposy = pohl.Y;
+					int pposx = playerpos.X;
+					int pposy = playerpos.Y;
 
 					if (pposx >= mainarea.minseenx && xx2 <= mainarea.maxseenx) {
 						xx2 = pposx;
@@ -173,7 +173,7 @@ namespace JalsaTor {
 						yy2 = mainarea.maxseeny+2;
 					}
 					int shw = (int)(target.Height * displaySizeCoef * bottomiconscale / 2);
-					spriteBatch.Draw (torso, new Rectangle ((xx2 - mainarea.minseenx) * picturesize - xp - picturesize, (yy2 - mainarea.minseeny) * picturesize - yp - picturesize, shw, shw), new Color(255, 255, 255, (int)Microsoft.Xna.Framework.MathHelper.Clamp(mAlphaValue, 0, 255)));
+					spriteBatch.Draw (torso, new Rectangle ((xx2 - mainarea.minseenx) * picturesize - xp - picturesize, (yy2 - mainarea.minseeny) * picturesize - yp - picturesize, shw, shw), new Color(255, 255, 255, Microsoft.Xna.Framework.MathHelper.Clamp(mAlphaValue, 0, 255)));
 
 					if (GamePage.gameGuide.IsCompassShowing (mainarea.filename)) {
 						drawMenuBox (-xp - 5, -yp - 5, seenareawidth * picturesize - xp+ 5, seenareaheight * picturesize - yp + 5, false);
@@ -201,7 +201,7 @@ namespace JalsaTor {
 						int shw2 = (int)(target.Height * displaySizeCoef * bottomiconscale / 2);
 						spriteBatch.Draw (target, new Rectangle ((xx3 - mainarea.minseenx) * picturesize - xp - picturesize, (yy3 - mainarea.minseeny) * picturesize - yp - picturesize, 
 							shw2, shw2),
-							new Color(255, 255, 255, (int)Microsoft.Xna.Framework.MathHelper.Clamp(mAlphaValue, 0, 255)));
+							new Color(255, 255, 255, Microsoft.Xna.Framework.MathHelper.Clamp(mAlphaValue, 0, 255)));
 					}
 
 				}
@@ -209,21 +209,20 @@ namespace JalsaTor {
 
 
 			lock (Player.pickitems) {
-				Vector2 distanceFromRightBottom = normaltext.MeasureString ("as");
+				Vector2 textsize = normaltext.MeasureString ("as");
 				//drawa player pick item sprites 
 				int ps = 0;
 				int yps1 = this.echotexttoppos + 5;
 				int pspritesize = spritesize * 2;
-				int pxps1 = (int)this.screenwidth  - Player.pickitems.Count *pspritesize - 5 ;
+				int pxps1 = this.screenwidth  - Player.pickitems.Count *pspritesize - 5 ;
 				foreach (PickItem r in Player.pickitems) {
-					Color jew = Color.White;
 					int xps = pxps1 + (ps) * pspritesize;
 					spriteBatch.Draw (foreground, new Rectangle (xps, yps1, pspritesize, pspritesize), getPicture (TElement.PICTURE_SELECTEDBACKGROUND), Color.Gray);
-					spriteBatch.Draw (foreground, new Rectangle (xps, yps1, pspritesize, pspritesize), getPicture (r.picture), jew);
-					distanceFromRightBottom = normaltext.MeasureString (r.name);
-					int xps2 = (int)(xps - distanceFromRightBottom.X + pspritesize - 10);
+					spriteBatch.Draw (foreground, new Rectangle (xps, yps1, pspritesize, pspritesize), getPicture (r.picture), Color.White);
+					textsize = normaltext.MeasureString (r.name);
+					int xps2 = (int)(xps - textsize.X + pspritesize - 10);
 					int yps2 = yps1 - normaltext.LineSpacing * ps - 10;
-					guiderectangle = new Rectangle (xps2 - 2, yps2 - 2, (int)(distanceFromRightBottom.X + 2), (int)(distanceFromRightBottom.Y + 2));
+					guiderectangle = new Rectangle (xps2 - 2, yps2 - 2, (int)(textsize.X + 2), (int)(textsize.Y + 2));
 					spriteBatch.Draw (whitepixel_, guiderectangle, (Color.Chocolate) * 0.8f * 0.8f );
 					DrawText (r.name, xps2, yps2, normaltext, Color.White, Color.Black, 2);
 					ps++;
@@ -250,14 +249,14 @@ namespace JalsaTor {
 				text = "Great! - tutorial finished";
 				ctext = "";
 			}
-			int tleftpadding = 38;
+			int ttoppadding = 38;
 			int tXpadding = 80;
 			if (screenwidth < 768) {
-				tleftpadding = 48;
+				ttoppadding = 48;
 				tXpadding =  39;
 			}
-			DrawText (text, tXpadding  , ypos + tleftpadding, largetext, Color.Black, Color.DarkGray, 4);
-			DrawText (ctext, 80  , ypos + tleftpadding + (int)(largetext.LineSpacing * 1.5), normaltext, Color.Black, Color.DarkGray, 4);
+			DrawText (text, tXpadding  , ypos + ttoppadding, largetext, Color.Black, Color.DarkGray, 4);
+			DrawText (ctext, 80  , ypos + ttoppadding + (int)(largetext.LineSpacing * 1.5), normaltext, Color.Black, Color.DarkGray, 4);
 		}
 
 		/**
@@ -282,8 +281,8 @@ namespace JalsaTor {
 			if (screenwidth < 1024) {
 				ltop = 48;
 			}
-			int H = (int)(screenwidth /2-largetext.MeasureString (text).X/2);
-			DrawText (text, H , ypos + ltop, largetext, Color.Black, Color.DarkGray, 4);
+			int xpos = (int)(screenwidth /2-largetext.MeasureString (text).X/2);
+			DrawText (text, xpos , ypos + ltop, largetext, Color.Black, Color.DarkGray, 4);
 
 			if (App.Game1.getGameState () == GamePage.GAMESTATE_LOGGININASPLAYEROKPLAYING) {
 				text = "When you come back " ;
@@ -291,7 +290,7 @@ namespace JalsaTor {
 				DrawText (text, 80, ypos + ltop + (int)(largetext.LineSpacing * 1.5), normaltext, Color.Black, Color.DarkGray, 4);
 				DrawText (text2, 80, ypos + ltop + (int)(largetext.LineSpacing * 1.5 +normaltext.LineSpacing), normaltext, Color.Black, Color.DarkGray, 4);
 			}
-			drawMenuBox (25 , ypos, 25+(int)(screenwidth-50), ypos + height, false); 
+			drawMenuBox (25 , ypos, 25+(screenwidth-50), ypos + height, false); 
 
 		}
 		public void drawSign(int xpos, int ypos, int width, int height)
@@ -363,7 +362,7 @@ namespace JalsaTor {
 
 			lock (player) {
 
-					int anims = background.Width / imagesize;
+					int columns = background.Width / imagesize;
 						spriteBatch.DrawString (normaltext, "Exp " + player.exp, new Vector2 (10, 10 + adHeight), Color.White);
 						spriteBatch.DrawString (normaltext, "Lvl " + player.getLevel (), new Vector2 (10, 10 + normaltext.LineSpacing + adHeight), Color.White);
 
@@ -374,13 +373,13 @@ namespace JalsaTor {
 						if (App.Game1.player.timer != 0) {
 
 							spriteBatch.Draw (stopwatch, new Rectangle ((int)(10*2f*wicomilscale), 10+normaltext.LineSpacing *2 + adHeight, (int)(stopwatch.Width*wicomilscale), (int)(stopwatch.Height * wicomilscale)), Color.White);
-						int rs = (int)Math.Round((float)((App.Game1.player.timer - System.DateTime.UtcNow.Ticks) / 1000000)) % 10;
-						int iii = (int)Math.Round((float)((App.Game1.player.timer - System.DateTime.UtcNow.Ticks) / 10000000));
+						int tenths = (int)Math.Round((float)((App.Game1.player.timer - System.DateTime.UtcNow.Ticks) / 1000000)) % 10;
+						int seconds = (int)Math.Round((float)((App.Game1.player.timer - System.DateTime.UtcNow.Ticks) / 10000000));
 						Vector2 tw = normaltext.MeasureString ("1");
 
-						String msg = "" + iii;
-						if (iii < 5) {
-							msg += "."+rs;
+						String msg = "" + seconds;
+						if (seconds < 5) {
+							msg += "."+tenths;
 						}
 						DrawText (msg, (int)((30+stopwatch.Width)*wicomilscale), (int)(10+adHeight + normaltext.LineSpacing *2 + stopwatch.Height *wicomilscale/2 - tw.Y /2), largetext, Color.Yellow, Color.Silver, 2);
 						tw = normaltext.MeasureString (msg+"__");
@@ -412,12 +411,12 @@ namespace JalsaTor {
 					statusrect = new Rectangle (screenwidth - 20 - (int)normaltext.MeasureString (player.hp).X * scale, adHeight, screenwidth, normaltext.LineSpacing + 30 * scale + adHeight);
 
 					int l = (int)(screenwidth * 0.3);
-					int lu = (261) / anims;
-					int lr = (261) - lu * anims;
+					int row = (261) / columns;
+					int column = (261) - row * columns;
 
 					//ac and armor
 					ew = normaltext.MeasureString (player.ac);
-					Rectangle pictsrc = new Rectangle (imagesize*lr, imagesize*lu, imagesize, imagesize);
+					Rectangle pictsrc = new Rectangle (imagesize*column, imagesize*row, imagesize, imagesize);
 
 						spriteBatch.Draw (foreground, new Rectangle ((int)(screenwidth - (int)(55*bottomiconscale) - ew.X), (10 + normaltext.LineSpacing *2 + adHeight), (int)(32*bottomiconscale), (int)(32 * bottomiconscale)),
 						pictsrc, Color.White);
