@@ -97,10 +97,9 @@ namespace JalsaTor
 					}
 
 					if (!overlaybar) {
-						Texture2D shieldi = shield_small_active;
 						spriteBatch.Draw (
-							shieldi, new Rectangle (
-							(int)((iconspacerx) * i + perusleveys + deltapos),
+							shield_small_active, new Rectangle (
+							iconspacerx * i + perusleveys + deltapos,
 							(iconsypos), (int)(shield_small.Width * scale),
 							(int)(shield_small.Height*bottomiconscale)),
 							colori);
@@ -109,13 +108,13 @@ namespace JalsaTor
 					if (icon != null) {
 						int cuty = 0;
 						if (icon == icon_inventory) {
-							cuty = (int)(Java.Lang.Math.Round(2f * bottomiconscale));
+							cuty = Java.Lang.Math.Round(2f * bottomiconscale);
 						}
 						spriteBatch.Draw (
 							icon,
 							new Rectangle (
-							(int)((iconspacerx) * i + iconx + perusleveys + deltapos/2),
-							(int)(iconsypos + icony - cuty), (int)(icon.Width * scale - 10f*bottomiconscale),
+							iconspacerx * i + iconx + perusleveys + deltapos/2,
+							iconsypos + icony - cuty, (int)(icon.Width * scale - 10f*bottomiconscale),
 							(int)(icon.Height*bottomiconscale - cuty)), 
 							colori);
 					}
@@ -126,7 +125,7 @@ namespace JalsaTor
 
 				long block = System.DateTime.UtcNow.Ticks - getCommandMenu ();
 				if (block < (500000)) {
-					commandmenuscale = ((float)block / (500000f));
+					commandmenuscale = block / 500000f;
 				} else {
 					commandmenuscale = 1;
 				}
@@ -235,7 +234,7 @@ namespace JalsaTor
 				jokerrightpos = (int)(perusleveys + shield_small.Width * leftmenuscale * 0.75);
 				draggingmove = false;
 			}
-			iconsxpos = (int)(iconspacerx) * 5 + perusleveys;
+			iconsxpos = iconspacerx * 5 + perusleveys;
 
 
 			if (getCommandMenu () != 0) {
@@ -300,19 +299,19 @@ namespace JalsaTor
 									try {
 										string image = (itemi as TalkItemImage).image;
 
-										int scalex = (int)(60);
+										int scalex = 60;
 										int scaley = (int)(dy + (normaltext.LineSpacing * (1 + linei.yscale))/(2.0));
 										float precent = (itemi as TalkItemImage).width / (float)100;
 										if (image.ToLower ().Equals ("spacer")) {
-											int width = (int)Java.Lang.Math.Round(talkwidth * precent);
+											int width = Java.Lang.Math.Round(talkwidth * precent);
 											drawMenuBox (scalex, scaley, width, dy + (normaltext.LineSpacing/2), false);
 										} else if (talkpictures.ContainsKey (image)) {
-											int width = (int)Java.Lang.Math.Round(talkwidth * precent - ((selectionScreenvasenyla.Width + selectionScreenoikeayla.Width) * bottomiconscale));
-											scalex += (int)Java.Lang.Math.Round(selectionScreenvasenyla.Width * bottomiconscale);
+											int width = Java.Lang.Math.Round(talkwidth * precent - ((selectionScreenvasenyla.Width + selectionScreenoikeayla.Width) * bottomiconscale));
+											scalex += Java.Lang.Math.Round(selectionScreenvasenyla.Width * bottomiconscale);
 											Texture2D talki = talkpictures [image];
 											if (talki != null) {
 												float neww = width - scalex;
-												int newh = (int)Java.Lang.Math.Round(talki.Height * (neww / (float)(talki.Width)));
+												int newh = Java.Lang.Math.Round(talki.Height * (neww / (float)(talki.Width)));
 
 												spriteBatch.Draw (
 													talki, new Rectangle (
@@ -335,18 +334,18 @@ namespace JalsaTor
 						byeformtop = starty + (int)((screenheight * signheight * signcount) - (end_sign.Height * bottomiconscale) - 50*bottomiconscale);
 						sizeref = end_sign;
 					} else {
-						int obuttonx = 268;
+						int listtop = 268;
 						int otextx = 95;
 						int otexty = 10;
 						float buttonscale = 1.5f;
 						int textbuty = 80;
 						if (screenwidth < 490) {
-							obuttonx = 210;
+							listtop = 210;
 							otextx = 65;
 							otexty = 20;
 							buttonscale = 1f;
 						} else if (screenwidth > 1079) {
-							textbuty = (int)((90 * screenwidth) / 1080);
+							textbuty = (90 * screenwidth) / 1080;
 							talkformtop = 180;
 						}
 
@@ -382,13 +381,13 @@ namespace JalsaTor
 						}
 
 						if (!App.Game1.FormTalk.MyInputVisible || App.Game1.FormTalk.inputchoises.Count == 0) {
-                            talkinputtop = (int)Java.Lang.Math.Round(byeformtop - (largetext.MeasureString("A").Y));
+                            talkinputtop = Java.Lang.Math.Round(byeformtop - (largetext.MeasureString("A").Y));
 						}
 
 
 						if (App.Game1.FormTalk.newlines) {
 							App.Game1.FormTalk.newlines = false;
-							int newlineamount = (-obuttonx + talkinputtop) / normaltext.LineSpacing;
+							int newlineamount = (-listtop + talkinputtop) / normaltext.LineSpacing;
 							if (App.Game1.FormTalk.startlinepos + newlineamount < App.Game1.FormTalk.getLines ().Count) {
 								App.Game1.FormTalk.startlinepos = App.Game1.FormTalk.getLines ().Count - newlineamount + 1;
 							}
@@ -401,7 +400,7 @@ namespace JalsaTor
 							App.Game1.FormTalk.talkscrollable = true;
 						}
 
-						int line2 = obuttonx;
+						int liney = listtop;
 						foreach (TalkLine linei in App.Game1.FormTalk.getLines ()) {
 							int ooffset = 0;
 							if (screenwidth > 1000) {
@@ -410,11 +409,11 @@ namespace JalsaTor
 
 							if (rows >= App.Game1.FormTalk.startlinepos) {
 								foreach (TalkItem itemi in linei.items) {
-									if (line2 + normaltext.LineSpacing < talkinputtop) {
+									if (liney + normaltext.LineSpacing < talkinputtop) {
 										if (itemi is TalkItemPicture) {
 											foreach (LinePic pici in ((TalkItemPicture)itemi).pictures) {
 												spriteBatch.Draw (
-													foreground, new Rectangle (60 + (pici.pos * spritesize) + ooffset, line2, spritesize, spritesize),
+													foreground, new Rectangle (60 + (pici.pos * spritesize) + ooffset, liney, spritesize, spritesize),
 													getPicture (pici.picture),
 													Color.White);
 											} 
@@ -422,20 +421,20 @@ namespace JalsaTor
 											try {
 												string image = (itemi as TalkItemImage).image;
 
-												int scalex = (int)(60);
-												int scaley = (int)(line2 + normaltext.LineSpacing / 2f);
+												int scalex = 60;
+												int scaley = (int)(liney + normaltext.LineSpacing / 2f);
 												float precent = (itemi as TalkItemImage).width / (float)100;
 												if (image.ToLower ().Equals ("spacer")) {
-													int width = (int)Java.Lang.Math.Round(talkwidth * precent);
-													drawMenuBox (scalex, scaley, width, line2 + (normaltext.LineSpacing/2), false);
+													int width = Java.Lang.Math.Round(talkwidth * precent);
+													drawMenuBox (scalex, scaley, width, liney + (normaltext.LineSpacing/2), false);
 												} else {
-													int width = (int)Java.Lang.Math.Round(talkwidth * precent - ((selectionScreenvasenyla.Width + selectionScreenoikeayla.Width) * bottomiconscale));
+													int width = Java.Lang.Math.Round(talkwidth * precent - ((selectionScreenvasenyla.Width + selectionScreenoikeayla.Width) * bottomiconscale));
 													if (talkpictures.ContainsKey (image)) {
-														scalex += (int)Java.Lang.Math.Round(selectionScreenvasenyla.Width * bottomiconscale);
+														scalex += Java.Lang.Math.Round(selectionScreenvasenyla.Width * bottomiconscale);
 														Texture2D talki = talkpictures [image];
 														if (talki != null) {
 															float neww = width - scalex;
-															int newh = (int)Java.Lang.Math.Round(talki.Height * (neww / (float)(talki.Width)));
+															int newh = Java.Lang.Math.Round(talki.Height * (neww / (float)(talki.Width)));
 
 															spriteBatch.Draw (
 																talki, new Rectangle (
@@ -443,7 +442,7 @@ namespace JalsaTor
 																	width, newh),
 																Color.White);
 
-															line2 += newh;
+															liney += newh;
 														}
 													}
 												}
@@ -453,7 +452,7 @@ namespace JalsaTor
 
 										} else if (itemi is TalkItemText) {
 											spriteBatch.DrawString (
-												normaltext, ((TalkItemText)itemi).text, new Vector2 (60 + ooffset, line2 + linei.textdeltay), linei.color);
+												normaltext, ((TalkItemText)itemi).text, new Vector2 (60 + ooffset, liney + linei.textdeltay), linei.color);
 										}
 										line++;
 										ooffset += (itemi.getWidth (talkwidth, linei.columns));
@@ -461,7 +460,7 @@ namespace JalsaTor
 										App.Game1.FormTalk.talkscrollable = true;
 									}
 								}
-								line2 += (int)(normaltext.LineSpacing * linei.yscale);
+								liney += (int)(normaltext.LineSpacing * linei.yscale);
 							}
 							rows++;
 						}
@@ -483,11 +482,11 @@ namespace JalsaTor
 						}
 
 						int nl = 0;
-						int toffsetx = 0;
+						int toffsety = 0;
 						int tspace = 0;
 						int talkspace = 20;
 						if (screenwidth < 490) {
-							toffsetx = -5;
+							toffsety = -5;
 							tspace = -10;
 						}
 						if (screenwidth > 809) {
@@ -514,7 +513,7 @@ namespace JalsaTor
 									Color.White);
 								spriteBatch.DrawString (
 									largetext, lineinput.text,
-									new Vector2 (105 + tposx + tspace, talkinputtop + tposy + talkspace + toffsetx),
+									new Vector2 (105 + tposx + tspace, talkinputtop + tposy + talkspace + toffsety),
 									Color.Black);
 								lineinput.rect = new Rectangle (
 									70 + tposx + tspace, talkinputtop + tposy, 
@@ -555,9 +554,9 @@ namespace JalsaTor
 
 					int bextra = 80;
 					int tspace = 0;
-					int buttx = 258;
+					int listtop = 258;
 					int itemlimit = fs.maxshowcount;
-					int texty = (int)(talkformtop);
+					int texty = talkformtop;
 					texty += 30;
 					int extraoffset = 70;
 					int talkspace = 10;
@@ -566,17 +565,17 @@ namespace JalsaTor
 
 					if (screenwidth > 1079) {
 						tspace = 30;
-						bextra = (int)((bextra * screenwidth) / 1080);
+						bextra = (bextra * screenwidth) / 1080;
 						extraoffset = (int)((120f * screenwidth) / 1080);
-						texty += (int)((90 * screenwidth) / 1080);
-						buttx += (int)((120 * screenwidth) / 1080);
+						texty += (90 * screenwidth) / 1080;
+						listtop += (120 * screenwidth) / 1080;
 					} else if(screenwidth > 719) {
 						texty += 30;
 						tspace += 5;
 						talkspace += 5;
 					} else if(screenwidth<490) {
 						bextra = 40;
-						buttx = 210;
+						listtop = 210;
 						itemlimit += 2;
 						tspace = 155;
 						startx = 25;
@@ -596,7 +595,7 @@ namespace JalsaTor
 					int start = fs.startindex;
 					int end = fs.InventoryGrid.Count;
 					if (end - start + 1 > itemlimit) {
-						end = (int)((itemlimit) + ((long)(start)));
+						end = itemlimit + start;
 					}
 
 					int index = 0;
@@ -609,36 +608,36 @@ namespace JalsaTor
 
 						spriteBatch.DrawString (
 							normaltext, item.name,
-							new Vector2 (startx + 30, buttx + deltaypos),
+							new Vector2 (startx + 30, listtop + deltaypos),
 							Color.Black);
 
-						string prithe = item.money + "";
+						string pricetext = item.money + "";
 				
-						Vector2 thesized = normaltext.MeasureString(prithe);
+						Vector2 pricesize = normaltext.MeasureString(pricetext);
 						spriteBatch.DrawString (
-							normaltext, prithe,
-							new Vector2 (startx + 30, (buttx + normaltext.LineSpacing + 4) + deltaypos),
+							normaltext, pricetext,
+							new Vector2 (startx + 30, (listtop + normaltext.LineSpacing + 4) + deltaypos),
 							Color.Black);
 						spriteBatch.Draw (
 							icon_coin, new Rectangle (
-								(int)(thesized.X) + startx + 35, (buttx + normaltext.LineSpacing + 9) + deltaypos,
+								(int)(pricesize.X) + startx + 35, (listtop + normaltext.LineSpacing + 9) + deltaypos,
 								(int)(32*bottomiconscale),
 								(int)(32*bottomiconscale)
 							),
 							Color.White);
 
-						int ybutton = startx + ctalkwidth - extraoffset - 50 - ((int)(shop_buy.Width*bottomiconscale));
-						int ytext = buttx + 35 + deltaypos;
+						int xbutton = startx + ctalkwidth - extraoffset - 50 - ((int)(shop_buy.Width*bottomiconscale));
+						int ytext = listtop + 35 + deltaypos;
 						if (fs.ButBuyVisible) {
 							if (fs.BuyerMoney >= item.money) {
 								spriteBatch.Draw (
 									shop_buy,
-									new Rectangle (ybutton,
+									new Rectangle (xbutton,
 										ytext - 30,
 										(int)(shop_buy.Width * bottomiconscale),
 										(int)(shop_buy.Height * bottomiconscale)),
 									Color.White);
-								item.rect = new Rectangle (ybutton,
+								item.rect = new Rectangle (xbutton,
 									ytext - 30,
 									(int)(shop_buy.Width*bottomiconscale),
 									(int)(shop_buy.Height*bottomiconscale));
@@ -648,19 +647,19 @@ namespace JalsaTor
 							if (fs.BuyerMoney >= item.money) {
 								spriteBatch.Draw (
 									shop_sell,
-									new Rectangle (ybutton,
+									new Rectangle (xbutton,
 										ytext - 30,
 										(int)(shop_buy.Width*bottomiconscale),
 										(int)(shop_buy.Height*bottomiconscale)),
 									Color.White);
-								item.rect = new Rectangle (ybutton,
+								item.rect = new Rectangle (xbutton,
 									ytext - 30,
 									(int)(shop_buy.Width * bottomiconscale),
 									(int)(shop_buy.Height * bottomiconscale));
 							}
 						}
 
-						int y = buttx + deltaypos + (int)(2 * bottomiconscale);
+						int y = listtop + deltaypos + (int)(2 * bottomiconscale);
 						int x = 5 + ctalkwidth - extraoffset;
 						spriteBatch.Draw (
 							foreground,
