@@ -11,7 +11,7 @@ using PlayServices;
 namespace JalsaTor
 {
 	/// <summary>
-	/// The main activity: creates the game and hands the parts the running game to each other
+	/// The main activity: creates the game and hands the parts of the running game to each other
 	/// </summary>
 	[Activity(Label = "Telvirio", MainLauncher = true)]
 	public class App : Activity

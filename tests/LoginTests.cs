@@ -10,7 +10,7 @@ using static TelvirioTests.Play;
 
 namespace TelvirioTests
 {
-	// Jobs 3, 4 and 5: logging in (server list or manual server), creating a character, choosing a player
+	// Logging in (server list or manual server), creating a character, choosing a player
 	[Collection("game")]
 	public class LoginTests
 	{

@@ -12,7 +12,7 @@ using static TelvirioTests.Play;
 
 namespace TelvirioTests
 {
-	// Jobs 1, 2, 17 (back on the title) and 19: the start, ABOUT, leaving the app and the remove-ads purchase
+	// The start, ABOUT, leaving the app (back on the title) and the remove-ads purchase
 	[Collection("game")]
 	public class StartTests
 	{

@@ -8,7 +8,7 @@ using static TelvirioTests.Play;
 
 namespace TelvirioTests
 {
-	// Jobs 11, 12 and 14: talking and a quest that leads with the compass, the shop, the guide's texts
+	// Talking and a quest that leads with the compass, the shop, the guide's texts
 	[Collection("game")]
 	public class TalkShopTests
 	{

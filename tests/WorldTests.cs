@@ -10,7 +10,7 @@ using static TelvirioTests.Play;
 
 namespace TelvirioTests
 {
-	// Jobs 6 to 10, 13, 15 to 18 and 20, each with a new knight in a fresh village (start (20,15);
+	// Playing in the world, each test with a new knight in a fresh village (start (20,15);
 	// Old Tomas (17,13), the sign (22,12), an apple (18,17), the key (6,18), the giant rat near (25,24))
 	[Collection("game")]
 	public class WorldTests
