@@ -169,15 +169,15 @@ namespace JalsaTor
 
             if (targetpos.X >= 0 && targetpos.X < screenwidth && targetpos.Y >= 0 && targetpos.Y < iconsypos)
             {
-                lastscreenpos2 = targetpos;
+                lastcompasspos = targetpos;
                 float bob = (float)Math.Sin(DateTime.UtcNow.Ticks / 2000000.0) * spritesize * 0.15f;
                 spriteBatch.Draw(arrowup, new Rectangle((int)(targetpos.X - spritesize / 2), (int)(targetpos.Y - spritesize * 1.5f + bob), spritesize, spritesize), Color.White);
             }
             else
             {
                 float radius = spritesize * 2f;
-                lastscreenpos2 = playerpos + new Vector2((float)Math.Cos(LastTargetAngle), (float)Math.Sin(LastTargetAngle)) * radius;
-                spriteBatch.Draw(arrow, new Rectangle((int)lastscreenpos2.X, (int)lastscreenpos2.Y, spritesize, spritesize), null, Color.White,
+                lastcompasspos = playerpos + new Vector2((float)Math.Cos(LastTargetAngle), (float)Math.Sin(LastTargetAngle)) * radius;
+                spriteBatch.Draw(arrow, new Rectangle((int)lastcompasspos.X, (int)lastcompasspos.Y, spritesize, spritesize), null, Color.White,
                     LastTargetAngle, new Vector2(arrow.Width / 2f, arrow.Height / 2f), Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0);
             }
         }

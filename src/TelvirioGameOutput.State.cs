@@ -633,7 +633,7 @@ namespace  JalsaTor
 		float tapscale = 2f;
 		float jokerscale = 0.7f;
 		bool haslastvalues = false;
-		Vector2 lastscreenpos2 = new Vector2(0f,0f);
+		Vector2 lastcompasspos = new Vector2(0f,0f);
 		float LastTargetAngle = 0f;
 		public Microsoft.Xna.Framework.Point playerXY()
 		{

@@ -34,7 +34,7 @@ namespace TelvirioTests
 			Tap(Field<int>(Output, "byeformleft") + 20, Field<int>(Output, "byeformtop") + 20);
 			ServerGot(mark, "tq 1");
 			Until(() => !App.Game1.FormTalk.Visible);
-			Vector2 arrow = Field<Vector2>(Output, "lastscreenpos2");
+			Vector2 arrow = Field<Vector2>(Output, "lastcompasspos");
 			Assert.True(new Shot().Has(new Rectangle((int)arrow.X - 16, (int)arrow.Y - 16, 32, 32), ColourOf("graphics/arrow")), "the compass arrow");
 		}
 
