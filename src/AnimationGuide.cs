@@ -142,7 +142,7 @@ namespace JalsaTor
                                 hg.invisibility = invisibility;
                             }
 
-                            int x = (int)(getX(agp.xy.startx, g) - currentx + 0.5) * TelvirioGameOutput.spritesize - ddx;
+                            int x = (int)((getX(agp.xy.startx, g) - currentx + 0.5) * TelvirioGameOutput.spritesize - ddx);
                             int y = (getY(agp.xy.starty, g) - currenty) * TelvirioGameOutput.spritesize - ddy;
                             if (agp.xy.startabsolute)
                             {
