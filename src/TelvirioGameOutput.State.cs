@@ -333,7 +333,7 @@ namespace  JalsaTor
 					string[] lines = split(s);
 					for (int i = 0; i < lines.Length; i++)
 					{
-						echotexts.Add(lines[lines.Length - 1 - i]);
+						echotexts.Add(lines[i]);
 					}
 					return;
 				}
@@ -341,7 +341,7 @@ namespace  JalsaTor
 				echotexts[0] = parts[0];
 				for (int i = 1; i < parts.Length; i++)
 				{
-					echotexts.Insert(1, parts[i]);
+					echotexts.Insert(i, parts[i]);
 				}
 			}
 		}
@@ -796,7 +796,7 @@ namespace  JalsaTor
 
 					float fvol = 0.5f*(1.0f + volume / 2000f);
 					if (fvol > 1) fvol = 1f;
-					if (pan > 10000) pan = 100000;
+					if (pan > 10000) pan = 10000;
 					if (pan < -10000) pan = -10000;
 
 					if (fvol > 0)
@@ -820,6 +820,7 @@ namespace  JalsaTor
 									float fpan = pan / 10000f;
 									if (fpan < -1f) fpan = -1f;
 									else if (fpan > 1f) fpan = 1f;
+									si.Pan = fpan;
 									si.Play();
 								}
 								catch (InstancePlayLimitException ex)
