@@ -324,7 +324,6 @@ namespace JalsaTor
 									} catch (Java.Lang.Exception error) {
 										error.PrintStackTrace ();
 									}
-									dx += ((itemi as TalkItemImage).getWidth (screenwidth - 50, linei.columns));
 								}
 								dx += (itemi.getWidth (screenwidth - 50, linei.columns));
 							}
@@ -408,6 +407,9 @@ namespace JalsaTor
 							}
 
 							if (rows >= App.Game1.FormTalk.startlinepos) {
+								if (liney + normaltext.LineSpacing < talkinputtop) {
+									line++;
+								}
 								foreach (TalkItem itemi in linei.items) {
 									if (liney + normaltext.LineSpacing < talkinputtop) {
 										if (itemi is TalkItemPicture) {
@@ -454,7 +456,6 @@ namespace JalsaTor
 											spriteBatch.DrawString (
 												normaltext, ((TalkItemText)itemi).text, new Vector2 (60 + ooffset, liney + linei.textdeltay), linei.color);
 										}
-										line++;
 										ooffset += (itemi.getWidth (talkwidth, linei.columns));
 									} else {
 										App.Game1.FormTalk.talkscrollable = true;
