@@ -239,7 +239,7 @@ namespace JalsaTor
                                         {
                                             shownfontsize = 2;
                                         }
-                                        if (screenwidth < 1019)
+                                        else if (screenwidth < 1019)
                                         {
                                             shownfontsize = 4;
                                         }
