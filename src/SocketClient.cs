@@ -62,6 +62,7 @@ namespace JalsaTor
                 catch (Exception exc)
                 {
                     Console.Write(exc.StackTrace);
+                    clientSocket.Dispose();
                     if (App.Game1.getGameState() != GamePage.GAMESTATE_APPSTARTED && App.Game1.getGameState() != GamePage.GAMESTATE_USERCLOSING)
                     {
                         state = States.CONNECTION_ERROR;
