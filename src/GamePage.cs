@@ -868,7 +868,7 @@ namespace JalsaTor
 		{
 			PictureData.LoadPictureData ("picture.dat");
 			lock (_random) {
-				playername = names [_random.Next (0, names.Length - 1)];
+				playername = names [_random.Next (0, names.Length)];
 			}
 			loadAccount ();
 			newTimer = new System.Timers.Timer(3000); // Set up the timer for 3 seconds 
@@ -1301,6 +1301,7 @@ namespace JalsaTor
 			{
 				if (!e.Cancelled && e.Error == null)
 				{
+					tcs.SetResult (e.Result);
 					string[] lines = e.Result.Split ('\n');
 
 					if (!manualseikkaserver) {
@@ -1334,6 +1335,11 @@ namespace JalsaTor
 				}
 				else
 				{
+					if (e.Cancelled) {
+						tcs.SetCanceled ();
+					} else {
+						tcs.SetException (e.Error);
+					}
 					activity.ShowAlert ("Sorry, can't connect to GameServer. Trying to connect to latest working gameserver");
 				}
 				App.Game1.connectToTelvirioServer ();
