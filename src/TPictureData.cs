@@ -15,7 +15,7 @@ namespace JalsaTor
 		public int FysicalAllow;
 
 		/// <summary>
-		/// Reads the pictures that block from the file: lines "picture FysicalAllow", '#' starts a comment
+		/// Reads the pictures that block from the file: lines "picture FysicalAllow", '#' starts a comment; other lines are skipped
 		/// </summary>
 		public void LoadPictureData(string name)
 		{
@@ -30,8 +30,9 @@ namespace JalsaTor
 					while ((line = r.ReadLine()) != null)
 					{
 						string[] parts = line.Split('#')[0].Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-						if (parts.Length == 2)
-							data[int.Parse(parts[0]) + 1].FysicalAllow = int.Parse(parts[1]);
+						int picture, allow;
+						if (parts.Length == 2 && int.TryParse(parts[0], out picture) && int.TryParse(parts[1], out allow) && picture >= -1 && picture < PICTURECOUNT)
+							data[picture + 1].FysicalAllow = allow;
 					}
 				}
 			}
